@@ -1,0 +1,12 @@
+namespace Assets.SimpleAndroidNotifications
+{
+	public enum NotificationIcon
+	{
+		Bell,
+		Clock,
+		Event,
+		Heart,
+		Message,
+		Star,
+	}
+}

@@ -1,0 +1,6 @@
+public enum MusicNodeType
+{
+	Root,
+	Folder,
+	Music
+}
