@@ -1,5 +1,4 @@
 using Assets.SimpleAndroidNotifications;
-using Buildings.Reactors;
 using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
@@ -8,11 +7,8 @@ using SimpleJSON;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using I2.Loc;
 using GooglePlayGames;
-using Consumables;
-using GooglePlayGames.BasicApi.SavedGame;
 
 /// <summary>
 /// Persistent singleton that signs the player in once the backend is reachable, then keeps the

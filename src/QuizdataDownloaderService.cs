@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MovementEffects;
-using RoboRyanTron.Unite2017.Events;
 using UnityEngine;
 
 /// <summary>
