@@ -24,6 +24,7 @@ namespace Host
             Directory.CreateDirectory(dataFolder);
             Engine.Reset();
             Engine.DataFolder = dataFolder;
+            Engine.Output = output;
             Scenes.Register();
             Engine.LoadScene(0);
             Engine.Tick(FrameSeconds);

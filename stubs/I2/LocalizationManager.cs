@@ -24,6 +24,7 @@ namespace I2.Loc
         private static bool _loadTried;
         private static string _currentLanguage;
         private static bool _changeCultureInfo;
+        private static string _dataFolder;
 
         /// <summary>The loaded sources: the terms file, once anything has been asked.</summary>
         public static readonly List<LanguageSource> Sources = new List<LanguageSource>();
@@ -181,6 +182,12 @@ namespace I2.Loc
         {
             if (!_loadTried)
                 UpdateSources();
+            // Another data folder is another device, with its own remembered language.
+            if (_dataFolder != Engine.DataFolder)
+            {
+                _dataFolder = Engine.DataFolder;
+                _currentLanguage = null;
+            }
             if (_currentLanguage != null)
                 return;
             var saved = PlayerPrefs.GetString(LanguagePrefKey, string.Empty);

@@ -103,7 +103,7 @@ namespace UnityEngine
         public static void OpenURL(string url)
         {
             OpenedUrls.Add(url);
-            Console.WriteLine("open url: " + url);
+            Engine.Output.WriteLine("open url: " + url);
         }
     }
 

@@ -27,6 +27,9 @@ namespace UnityEngine
 
         public static int ActiveScene { get; private set; } = -1;
 
+        /// <summary>Where the engine's own notices go (standard output unless the host says otherwise).</summary>
+        public static System.IO.TextWriter Output { get; set; } = Console.Out;
+
         /// <summary>Runs at the start of each frame, before Start and Update (network callbacks).</summary>
         public static event Action FrameStart;
 
@@ -47,7 +50,7 @@ namespace UnityEngine
             Action build;
             if (!Scenes.TryGetValue(buildIndex, out build))
             {
-                Console.WriteLine("scene " + buildIndex + " is not registered yet");
+                Output.WriteLine("scene " + buildIndex + " is not registered yet");
                 return;
             }
             Build(build);
