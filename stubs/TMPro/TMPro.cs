@@ -1,6 +1,5 @@
 // Stand-in for TextMesh Pro (TMPro): TextMeshProUGUI, TMP_InputField, TMP_Dropdown and
 // TMP_ColorGradient, with the state that the game reads and the events that typing or a pick fires.
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -39,7 +38,7 @@ namespace TMPro
         }
     }
 
-    public class TMP_Dropdown : Selectable
+    public class TMP_Dropdown : DropdownBase<TMP_Dropdown.OptionData>
     {
         public class OptionData
         {
@@ -51,29 +50,6 @@ namespace TMPro
             public string text { get; set; }
         }
 
-        public class DropdownEvent : UnityEvent<int>
-        {
-        }
-
-        private int _value;
-
-        public List<OptionData> options { get; set; } = new List<OptionData>();
-
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-
-        public int value
-        {
-            get { return _value; }
-            set
-            {
-                if (_value == value) return;
-                _value = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-
-        public void ClearOptions() => options.Clear();
-
-        public void AddOptions(List<string> texts) => texts.ForEach(t => options.Add(new OptionData(t)));
+        protected override OptionData Option(string text) => new OptionData(text);
     }
 }

@@ -57,25 +57,16 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    /// <summary>What UI.Dropdown and TMPro's TMP_Dropdown share: the options, the picked value and its event.</summary>
+    public abstract class DropdownBase<TOption> : Selectable
     {
-        public class OptionData
-        {
-            public OptionData(string text)
-            {
-                this.text = text;
-            }
-
-            public string text { get; set; }
-        }
-
         public class DropdownEvent : UnityEvent<int>
         {
         }
 
         private int _value;
 
-        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public List<TOption> options { get; set; } = new List<TOption>();
 
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
@@ -92,10 +83,27 @@ namespace UnityEngine.UI
 
         public void ClearOptions() => options.Clear();
 
-        public void AddOptions(List<string> texts) => texts.ForEach(t => options.Add(new OptionData(t)));
+        public void AddOptions(List<string> texts) => texts.ForEach(t => options.Add(Option(t)));
+
+        protected abstract TOption Option(string text);
+    }
+
+    public class Dropdown : DropdownBase<Dropdown.OptionData>
+    {
+        public class OptionData
+        {
+            public OptionData(string text)
+            {
+                this.text = text;
+            }
+
+            public string text { get; set; }
+        }
 
         public void RefreshShownValue()
         {
         }
+
+        protected override OptionData Option(string text) => new OptionData(text);
     }
 }
