@@ -25,6 +25,9 @@ namespace Host
             Engine.Reset();
             Engine.DataFolder = dataFolder;
             Engine.Output = output;
+            // The ad service's answer, for trying what happens when an ad is skipped or fails.
+            var adResult = Environment.GetEnvironmentVariable("AD_RESULT");
+            if (adResult != null) UnityEngine.Advertisements.Advertisement.NextResult = Enum.Parse<UnityEngine.Advertisements.ShowResult>(adResult);
             Scenes.Register();
             Engine.LoadScene(0);
             Engine.Tick(FrameSeconds);

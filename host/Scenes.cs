@@ -10,11 +10,15 @@ namespace Host
     /// The scenes by build index, in the order of SceneManagement's enum, and the prefabs under their
     /// Resources paths.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register()
         {
             Engine.RegisterScene(0, SplashScreen);
+            Engine.RegisterScene(1, MainMenu);
+            Engine.RegisterScene(2, SingleplayerGame);
+            Engine.RegisterScene(6, OptionsMenu);
+            Prefabs.Register();
         }
 
         /// <summary>Scene 0: the persistent managers, the language buttons and the GDPR gate.</summary>
@@ -42,6 +46,8 @@ namespace Host
             popups.AchievementPopup = Ui.Object("AchievementPopup", popups.transform, false);
             popups.AchievementTitle = Ui.Text("AchievementTitle", popups.AchievementPopup.transform);
             popups.AchievementText = Ui.Text("AchievementText", popups.AchievementPopup.transform);
+            var rateBox = popups.gameObject.AddComponent<RateBoxAdapterAssigner>();
+            rateBox.RateMePrefabGameObject = RatePrompt(popups.transform);
 
             var gdpr = Ui.Add<GdprManager>("GdprManager", null);
             gdpr.ConsentPopupPrefab = Engine.BuildAsset(ConsentPopup).GetComponent<GdprConsentController>();
@@ -100,6 +106,18 @@ namespace Host
             Wire<ReadPrivacyPolicy>(Ui.Button("ReadPrivacyPolicyButton", policy, "Privacy Policy"), r => r.GoToPrivacyPolicy);
             gate.AcceptPolicy = Ui.Toggle("AcceptPolicy", policy);
             gate.PolicyConfirmButton = Ui.Button("PolicyConfirmButton", policy, "OK", gate.AgreeToPrivacyPolicy);
+        }
+
+        /// <summary>The rating prompt that RateBox shows through RatePrefabHandler; its buttons give the answer.</summary>
+        private static GameObject RatePrompt(Transform parent)
+        {
+            var prompt = Ui.Add<RatePrefabHandler>("RatePrompt", parent);
+            Ui.Localized("RateTitle", prompt.transform, "Rate_title");
+            Ui.Localized("RateMessage", prompt.transform, "Rate_message");
+            Ui.Button("RateYesButton", prompt.transform, "", PaperPlaneTools.RateBox.Instance.Rate).Localized("Rate_yes");
+            Ui.Button("RateLaterButton", prompt.transform, "", PaperPlaneTools.RateBox.Instance.RemindLater).Localized("Rate_later");
+            Ui.Button("RateNoButton", prompt.transform, "", PaperPlaneTools.RateBox.Instance.Never).Localized("Rate_no");
+            return prompt.gameObject;
         }
 
         /// <summary>The consent popup that GdprManager copies for each question.</summary>

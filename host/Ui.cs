@@ -34,6 +34,21 @@ namespace Host
             return label;
         }
 
+        /// <summary>A text that I2's Localize component fills with the term's translation.</summary>
+        public static TextMeshProUGUI Localized(string name, Transform parent, string term, bool active = true)
+        {
+            var label = Text(name, parent, "", active);
+            label.gameObject.AddComponent<I2.Loc.Localize>().Term = term;
+            return label;
+        }
+
+        /// <summary>Lets I2's Localize component fill the button's label with the term's translation.</summary>
+        public static Button Localized(this Button button, string term)
+        {
+            button.transform.GetChild(0).gameObject.AddComponent<I2.Loc.Localize>().Term = term;
+            return button;
+        }
+
         public static Image Image(string name, Transform parent, bool active = true)
         {
             return Add<Image>(name, parent, active);
@@ -76,7 +91,8 @@ namespace Host
 
         private static void Show(GameObject go, int depth, StringBuilder output)
         {
-            if (!go.activeInHierarchy) return;
+            // An inactive object, or one scaled down to nothing, shows nothing.
+            if (!go.activeInHierarchy || go.transform.localScale.x == 0f) return;
             var indent = new string(' ', depth * 2);
             var labelOfControl = go.transform.parent != null && go.transform.parent.gameObject.GetComponent<Selectable>() != null;
             var button = go.GetComponent<Button>();
@@ -99,6 +115,8 @@ namespace Host
                 output.AppendLine(indent + "[dropdown] " + go.name + " " + tmpDropdown.value + Quoted(tmpDropdown.value < tmpDropdown.options.Count ? tmpDropdown.options[tmpDropdown.value].text : ""));
             else if ((tmp != null || text != null) && !labelOfControl)
                 output.AppendLine(indent + go.name + ": \"" + (tmp != null ? tmp.text : text.text) + "\"");
+            else if (go.GetComponent<MeshRenderer>() is MeshRenderer mesh && mesh.material.mainTexture != null)
+                output.AppendLine(indent + "[image] " + go.name + " " + mesh.material.mainTexture.name);
             else if (image != null)
                 output.AppendLine(indent + "[image] " + go.name + (image.sprite != null ? " " + image.sprite.name : "") + (image.fillAmount < 1f ? " fill " + image.fillAmount.ToString("0.00") : ""));
             foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, output);

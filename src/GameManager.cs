@@ -77,6 +77,7 @@ public class GameManager : MonoBehaviour
     };
 
     private static readonly Queue<QuizRound> PreparedRounds = new Queue<QuizRound>();
+    private static string _loadedLanguage;
 
     public static int AvailableCoins
     {
@@ -178,6 +179,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public static void ReInitializeQuestionData()
     {
+        _loadedLanguage = PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language);
         CountryContainer = new CountryContainer();
         CountryContainer.Load();
         ItemContainer = new ItemContainer();
@@ -187,9 +189,12 @@ public class GameManager : MonoBehaviour
         RefillPreparedQuizRounds();
     }
 
+    /// <summary>
+    /// The data is loaded on first use and again after the player picks another language.
+    /// </summary>
     public static void RefillPreparedQuizRounds()
     {
-        if (CountryContainer == null)
+        if (CountryContainer == null || _loadedLanguage != PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language))
         {
             ReInitializeQuestionData();
             return;

@@ -128,7 +128,7 @@ public class PopupManager : MonoBehaviour
 
     public void DisplayLevelUpAchievement()
     {
-        ShowNotice(ScriptLocalization.Level_up, (GameManager.CurrentGameState.GetRankingLevel() + 1).ToString());
+        ShowNotice(ScriptLocalization.Level_up, GameManager.CurrentGameState.GetRankingLevel().ToString());
     }
 
     private void ShowNotice(string title, string text)

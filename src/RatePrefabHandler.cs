@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class RatePrefabHandler : MonoBehaviour
+public class RatePrefabHandler : MonoBehaviour, PaperPlaneTools.IAlertPlatformAdapter
 {
     GameManager.CurrentLocation _currentLocation;
     void OnEnable()
@@ -11,5 +11,13 @@ public class RatePrefabHandler : MonoBehaviour
     void OnDisable()
     {
         GameManager.CurrentGameLocation = _currentLocation;
+    }
+    public void Show()
+    {
+        gameObject.SetActive(true);
+    }
+    public void Dismiss()
+    {
+        gameObject.SetActive(false);
     }
 }

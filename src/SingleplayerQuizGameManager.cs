@@ -380,6 +380,9 @@ public class SingleplayerQuizGameManager : MonoBehaviour
         // Rewinding the answer tweeners returns button scales and text colours to their start
         // state from the previous round.
         ResetTweeners();
+        // Buttons hidden by the joker are shown again first, so their labels can be found and
+        // filled.
+        ActivateButtons();
 
         switch (_currentQuizRound.QuestionType)
         {
@@ -401,8 +404,6 @@ public class SingleplayerQuizGameManager : MonoBehaviour
 
         // The flag is set after the buttons are filled, and both read the same _currentQuizRound.
         FlagTextureSwitcher.SetFlag(_currentQuizRound.ActiveFlag.ImageFileName);
-
-        ActivateButtons();
     }
 
     void GetAdCountdown()

@@ -22,7 +22,7 @@ public class FirstLaunchTests
         Assert.Contains("[button] LocationConfirmButton \"OK\" (disabled)", first);
         Assert.Contains("AgeQuestion: \"Bist du jünger als 16 Jahre?\"", first);
         Assert.Contains("open url: https://www.publisher.example/privacy-policy/", first);
-        Assert.Contains("scene 1 is not registered yet", first);
+        Assert.Contains("[button] StartGameButton", first);
         var prefs = File.ReadAllText(Path.Combine(data, "playerprefs.json"));
         Assert.Contains("\"Language\":\"de_DE\"", prefs);
         Assert.Contains("\"GdprGatePassed\":1", prefs);
@@ -31,6 +31,6 @@ public class FirstLaunchTests
         var second = Play.Host(data, "wait 0.1", "show");
         Assert.DoesNotContain("KoreanButton", second);
         Assert.DoesNotContain("AgeQuestion", second);
-        Assert.Contains("scene 1 is not registered yet", second);
+        Assert.Contains("[button] StartGameButton", second);
     }
 }

@@ -23,7 +23,8 @@ public class GdprTests
         Assert.DoesNotContain("PolicyConfirmButton", output.ToString());
         Assert.True(GdprPrefsManager.IsPlayerChild());
         Assert.True(GdprPrefsManager.IsGdprGatePassed());
-        Assert.Contains("scene 1 is not registered yet", output.ToString());
+        game.Wait(0.1f);
+        Assert.Equal(1, UnityEngine.Engine.ActiveScene);
     }
 
     [Fact]

@@ -86,14 +86,14 @@ namespace DG.Tweening
             Running.Add(this);
         }
 
-        public void Kill()
+        internal void KillTween()
         {
             _killed = true;
             Running.Remove(this);
         }
 
         /// <summary>Back to the start value (and before the delay), paused.</summary>
-        public void Rewind()
+        internal void RewindTween()
         {
             if (_killed) return;
             _elapsed = 0;
@@ -102,14 +102,9 @@ namespace DG.Tweening
             if (_start != null && _target != null) Apply(0, 0f);
         }
 
-        public void Play()
+        internal void SetPaused(bool paused)
         {
-            _paused = false;
-        }
-
-        public void Pause()
-        {
-            _paused = true;
+            _paused = paused;
         }
 
         /// <summary>From(): the target jumps to the given value now and tweens back to where it was.</summary>
@@ -133,7 +128,7 @@ namespace DG.Tweening
             _last = Engine.Time;
             if (_target == null)
             {
-                Kill();
+                KillTween();
                 return;
             }
             if (_paused || _complete) return;
@@ -169,7 +164,7 @@ namespace DG.Tweening
             _complete = true;
             var callback = onComplete;
             if (callback != null) Engine.Guard(() => callback());
-            if (AutoKill) Kill();
+            if (AutoKill) KillTween();
         }
 
         private void Apply(int loop, float p)
@@ -288,6 +283,18 @@ namespace DG.Tweening
             StartFromGiven();
             return this;
         }
+    }
+
+    /// <summary>Control of a tween; like DOTween's own, a call on a null tween does nothing.</summary>
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween tween) => tween?.KillTween();
+
+        public static void Rewind(this Tween tween) => tween?.RewindTween();
+
+        public static void Play(this Tween tween) => tween?.SetPaused(false);
+
+        public static void Pause(this Tween tween) => tween?.SetPaused(true);
     }
 
     public static class TweenShortcuts

@@ -3,7 +3,6 @@
 // shows its prompt through the adapter that the game assigns (the rate prefab's component);
 // the player's answer (rate, later, never) is recorded, and rating opens the store page.
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace PaperPlaneTools
 {
@@ -96,36 +95,6 @@ namespace PaperPlaneTools
         private bool HasAdapter()
         {
             return AlertAdapter != null && !(AlertAdapter is Object o && o == null);
-        }
-    }
-
-    /// <summary>
-    /// The adapter component on the game's rate prefab: Show activates the prefab's object, Dismiss
-    /// deactivates it, and its buttons give the player's answer to RateBox.
-    /// </summary>
-    public class RateBoxPrefabAdapter : MonoBehaviour, IAlertPlatformAdapter
-    {
-        public Button RateButton;
-        public Button LaterButton;
-        public Button NeverButton;
-
-        private bool _wired;
-
-        public void Show()
-        {
-            if (!_wired)
-            {
-                _wired = true;
-                RateButton?.onClick.AddListener(() => RateBox.Instance.Rate());
-                LaterButton?.onClick.AddListener(() => RateBox.Instance.RemindLater());
-                NeverButton?.onClick.AddListener(() => RateBox.Instance.Never());
-            }
-            gameObject.SetActive(true);
-        }
-
-        public void Dismiss()
-        {
-            gameObject.SetActive(false);
         }
     }
 }

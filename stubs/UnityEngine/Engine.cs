@@ -290,6 +290,7 @@ namespace UnityEngine
         private static object RemapTarget(object target, Dictionary<object, object> map)
         {
             if (target is Object || map.ContainsKey(target)) return Remap(target, map);
+            if (!target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)) return target;
             // A closure: copy it with its captured objects re-pointed into the copy.
             var closure = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
             map[target] = closure;
