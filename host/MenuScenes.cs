@@ -24,7 +24,10 @@ namespace Host
             multiplayer.Star1 = Ui.Image("Star1", multiplayer.transform, false).gameObject;
             multiplayer.Star2 = Ui.Image("Star2", multiplayer.transform, false).gameObject;
 
-            Ui.Button("LeaderboardButton", canvas, "Leaderboard").gameObject.AddComponent<LeaderboardButton>();
+            var leaderboard = Ui.Button("LeaderboardButton", canvas, "Leaderboard").gameObject.AddComponent<LeaderboardButton>();
+            leaderboard.LeaderboardPrefab = Engine.BuildAsset(Prefabs.Leaderboard);
+            var loginBonus = Ui.Button("LoginBonusButton", canvas, "").Localized("Login Streak").gameObject.AddComponent<LoginBonusButton>();
+            loginBonus.LoginBonusPopupPrefab = Engine.BuildAsset(Prefabs.LoginBonusPopup);
             Ui.Button("OptionsButton", canvas, "Options").gameObject.AddComponent<OptionsButton>();
 
             var indicator = Ui.Add<ConnectingIndicator>("ConnectingIndicator", canvas);

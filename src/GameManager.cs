@@ -104,6 +104,17 @@ public class GameManager : MonoBehaviour
         CurrentGameState.ValidateScoreIntegrity();
         LowBandwidthMode = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.LowBandwidth) == 1;
         RefreshSavedGdprData();
+        CustomEventDelegator.userHasLoggedIn += RefreshWorldHighscore;
+    }
+
+    private void OnDestroy()
+    {
+        CustomEventDelegator.userHasLoggedIn -= RefreshWorldHighscore;
+    }
+
+    private void RefreshWorldHighscore()
+    {
+        GetWorldHighscore(true);
     }
 
     /// <summary>

@@ -1,30 +1,49 @@
 // Stand-in for the GameSparks client SDK (GameSparks.Core), written for this project from its
-// callers in src/. Requests, replies and messages are JSON objects (System.Text.Json). There is no
-// transport yet: the backend is never reachable, so GS.Available stays false, as on a device
-// without network. Callbacks and message listeners run on the engine's main thread at the start
-// of a frame (UnityEngine.Engine.FrameStart).
+// callers in src/. Requests, replies and messages are JSON objects (System.Text.Json) sent over
+// HTTP to the backend stand-in (stubs/GameSparksServer) at the address of the setting
+// GAMESPARKS_URL: "ping" tells whether it is reachable, "rs" answers a request, "messages" hands
+// over the player's queued messages (polled once a second of game time). Without a reachable
+// backend GS.Available stays false, as on a device without network. The device id, auth token and
+// user id are kept in the data folder (gamesparks.json), so a sign-in holds across restarts.
+// Callbacks and message listeners run on the engine's main thread at the start of a frame
+// (UnityEngine.Engine.FrameStart); the frame loop waits for a request in flight.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
 using GameSparks.Api.Messages;
-using GameSparks.Api.Responses;
+using UnityEngine;
 
 namespace GameSparks.Core
 {
     public static class GS
     {
+        /// <summary>Simulated seconds between two checks for the backend while it is unreachable.</summary>
+        private const float ReconnectSeconds = 5f;
+
+        private const float PollSeconds = 1f;
+
         private static readonly ConcurrentQueue<Action> MainThreadQueue = new ConcurrentQueue<Action>();
         private static readonly List<KeyValuePair<JsonObject, Action<JsonObject>>> DurableQueue = new List<KeyValuePair<JsonObject, Action<JsonObject>>>();
+        private static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         private static volatile bool _available;
+        private static float _nextPing;
+        private static float _nextPoll;
+        private static string _deviceFolder;
+        private static JsonObject _device;
 
         static GS()
         {
-            UnityEngine.Engine.FrameStart += RunMainThreadQueue;
+            Engine.FrameStart += RunMainThreadQueue;
         }
 
         /// <summary>Fires on the main thread each time the backend becomes reachable (true) or is lost (false).</summary>
@@ -36,34 +55,76 @@ namespace GameSparks.Core
             get { return _available; }
         }
 
-        /// <summary>True while the backend is reachable and a sign-in has succeeded.</summary>
+        /// <summary>True while the backend is reachable and this device holds a sign-in.</summary>
         public static bool Authenticated
         {
-            get { return _available && GSPlatform.UserId != null; }
+            get { return _available && Device["authToken"] != null; }
         }
 
         public static GSPlatformInfo GSPlatform { get; } = new GSPlatformInfo();
 
+        /// <summary>The backend's address: the setting GAMESPARKS_URL.</summary>
+        private static string Url
+        {
+            get { return Environment.GetEnvironmentVariable("GAMESPARKS_URL") ?? "http://127.0.0.1:5180/"; }
+        }
+
+        /// <summary>This device's id and sign-in, kept in the data folder.</summary>
+        internal static JsonObject Device
+        {
+            get
+            {
+                if (_deviceFolder != Engine.DataFolder)
+                {
+                    _deviceFolder = Engine.DataFolder;
+                    var file = Path.Combine(_deviceFolder, "gamesparks.json");
+                    _device = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)).AsObject() : new JsonObject { ["deviceId"] = Guid.NewGuid().ToString("N") };
+                }
+                return _device;
+            }
+        }
+
         /// <summary>
-        /// The one way out for every request (serialized, with "@class"), and the seam where a
-        /// transport goes. There is none yet, so nothing is reachable: a durable request waits in
-        /// the queue until SetAvailable(true), any other request is answered at once with a
-        /// timeout error. replyHandler may be called on any thread.
+        /// The one way out for every request (serialized, with "@class"). While the backend is not
+        /// reachable a durable request waits until it is, any other is answered with a timeout
+        /// error. replyHandler may be called on any thread.
         /// </summary>
         internal static void Dispatch(JsonObject request, Action<JsonObject> replyHandler)
         {
-            if (request["durable"] is JsonValue durable && durable.GetValueKind() == JsonValueKind.True)
+            var durable = request["durable"] is JsonValue value && value.GetValueKind() == JsonValueKind.True;
+            if (!_available)
             {
-                lock (DurableQueue)
+                if (durable)
                 {
-                    DurableQueue.Add(new KeyValuePair<JsonObject, Action<JsonObject>>(request, replyHandler));
+                    lock (DurableQueue)
+                    {
+                        DurableQueue.Add(new KeyValuePair<JsonObject, Action<JsonObject>>(request, replyHandler));
+                    }
+                    return;
                 }
+                replyHandler(TimeoutReply());
                 return;
             }
-            replyHandler(new JsonObject { ["error"] = new JsonObject { ["error"] = "timeout" } });
+
+            request["deviceId"] = (string)Device["deviceId"];
+            request["authToken"] = (string)Device["authToken"];
+            var timeout = request["maxResponseTimeInMillis"] is JsonValue millis ? millis.GetValue<long>() : 15000;
+            Post("rs", request, timeout, reply =>
+            {
+                if (reply == null && durable)
+                {
+                    Dispatch(request, replyHandler);
+                    return;
+                }
+                if (reply != null && reply["authToken"] != null)
+                {
+                    SignedIn(reply);
+                }
+                replyHandler(reply ?? TimeoutReply());
+            });
         }
 
-        /// <summary>For a transport: the backend became reachable or was lost. Queued durable requests go out again.</summary>
+        /// <summary>The backend became reachable or was lost. Queued durable requests go out again.</summary>
         internal static void SetAvailable(bool available)
         {
             if (_available == available)
@@ -87,19 +148,10 @@ namespace GameSparks.Core
             }
         }
 
-        /// <summary>For a transport: a message from the backend ("@class" e.g. ".ChallengeIssuedMessage") for its listeners.</summary>
+        /// <summary>A message from the backend ("@class" e.g. ".ChallengeIssuedMessage") for its listeners.</summary>
         internal static void ReceiveMessage(JsonObject message)
         {
             RunOnMainThread(() => GSMessage.Deliver(new GSData(message)));
-        }
-
-        /// <summary>A successful sign-in makes the player known.</summary>
-        internal static void NoteReply(GSTypedResponse response)
-        {
-            if (response is AuthenticationResponse authentication && !authentication.HasErrors)
-            {
-                GSPlatform.UserId = authentication.UserId;
-            }
         }
 
         internal static void RunOnMainThread(Action action)
@@ -107,29 +159,115 @@ namespace GameSparks.Core
             MainThreadQueue.Enqueue(action);
         }
 
-        /// <summary>Runs what was queued before this frame started; what the callbacks queue runs next frame.</summary>
+        private static JsonObject TimeoutReply()
+        {
+            return new JsonObject { ["error"] = new JsonObject { ["error"] = "timeout" } };
+        }
+
+        /// <summary>A sign-in reply: its token and player are kept for the next start.</summary>
+        private static void SignedIn(JsonObject reply)
+        {
+            Device["authToken"] = (string)reply["authToken"];
+            Device["userId"] = (string)reply["userId"];
+            Directory.CreateDirectory(_deviceFolder);
+            File.WriteAllText(Path.Combine(_deviceFolder, "gamesparks.json"), Device.ToJsonString());
+        }
+
+        /// <summary>
+        /// Sends in the background; the frame loop waits for it. onReply gets null when the backend
+        /// cannot be reached (then it counts as lost) or does not answer in time.
+        /// </summary>
+        private static void Post(string path, JsonObject body, long timeoutMillis, Action<JsonObject> onReply)
+        {
+            Engine.RequestStarted();
+            Task.Run(async () =>
+            {
+                JsonObject reply = null;
+                try
+                {
+                    using (var cancel = new CancellationTokenSource(TimeSpan.FromMilliseconds(timeoutMillis)))
+                    {
+                        var content = new StringContent(body.ToJsonString(), Encoding.UTF8, "application/json");
+                        var response = await Client.PostAsync(Url + path, content, cancel.Token);
+                        reply = JsonNode.Parse(await response.Content.ReadAsStringAsync()).AsObject();
+                    }
+                }
+                catch (HttpRequestException)
+                {
+                    SetAvailable(false);
+                }
+                catch (Exception)
+                {
+                    // No answer in time, or none that can be read: the request timed out.
+                }
+                try
+                {
+                    onReply(reply);
+                }
+                finally
+                {
+                    Engine.RequestEnded();
+                }
+            });
+        }
+
+        /// <summary>Checks for the backend, polls the messages, then runs what was queued before this frame started.</summary>
         private static void RunMainThreadQueue()
         {
+            if (!_available && Engine.Time >= _nextPing)
+            {
+                _nextPing = Engine.Time + ReconnectSeconds;
+                Ping();
+            }
+            if (Authenticated && Engine.Time >= _nextPoll)
+            {
+                _nextPoll = Engine.Time + PollSeconds;
+                Post("messages", new JsonObject { ["authToken"] = (string)Device["authToken"] }, 15000, reply =>
+                {
+                    foreach (var message in (reply?["messages"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+                    {
+                        ReceiveMessage(message);
+                    }
+                });
+            }
+
             int count = MainThreadQueue.Count;
             for (int i = 0; i < count && MainThreadQueue.TryDequeue(out var action); i++)
             {
+                Engine.Guard(action);
+            }
+        }
+
+        private static void Ping()
+        {
+            Engine.RequestStarted();
+            Task.Run(async () =>
+            {
                 try
                 {
-                    action();
+                    using (var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
+                    {
+                        SetAvailable((await Client.GetAsync(Url + "ping", cancel.Token)).IsSuccessStatusCode);
+                    }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    // As in Unity: the exception is logged and the other callbacks still run.
-                    Console.Error.WriteLine(e);
                 }
-            }
+                finally
+                {
+                    Engine.RequestEnded();
+                }
+            });
         }
     }
 
     public class GSPlatformInfo
     {
-        /// <summary>The signed-in player's id, null before a successful sign-in.</summary>
-        public string UserId { get; internal set; }
+        /// <summary>The signed-in player's id, null before a successful sign-in on this device.</summary>
+        public string UserId
+        {
+            get { return (string)GS.Device["userId"]; }
+        }
     }
 
     /// <summary>Read access to one JSON object. A missing key, or a value of another type, reads as null.</summary>

@@ -69,7 +69,6 @@ namespace GameSparks.Api.Requests
             GS.Dispatch(_json.DeepClone().AsObject(), reply => GS.RunOnMainThread(() =>
             {
                 TResponse response = _makeResponse(new GSData(reply));
-                GS.NoteReply(response);
                 handle(response);
             }));
         }
