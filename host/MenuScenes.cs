@@ -26,7 +26,7 @@ namespace Host
 
             var leaderboard = Ui.Button("LeaderboardButton", canvas, "Leaderboard").gameObject.AddComponent<LeaderboardButton>();
             leaderboard.LeaderboardPrefab = Engine.BuildAsset(Prefabs.Leaderboard);
-            var loginBonus = Ui.Button("LoginBonusButton", canvas, "").Localized("Login Streak").gameObject.AddComponent<LoginBonusButton>();
+            var loginBonus = Ui.Button("LoginBonusButton", canvas, "Bonus").gameObject.AddComponent<LoginBonusButton>();
             loginBonus.LoginBonusPopupPrefab = Engine.BuildAsset(Prefabs.LoginBonusPopup);
             Ui.Button("OptionsButton", canvas, "Options").gameObject.AddComponent<OptionsButton>();
 

@@ -399,15 +399,13 @@ public class GSAuthentication : MonoBehaviour
 					string saveData = response.ScriptData.GetString("playerData");
 
 					// "nosave" is the server's marker for an account that has no cloud save, so
-					// nothing is parsed or applied.
-					if (saveData.Equals("nosave"))
+					// nothing is parsed or applied; the sign-in still goes on below.
+					if (!saveData.Equals("nosave"))
 					{
-						return;
+						var scriptdata = JSON.Parse(saveData);
+
+						GameManager.CurrentGameState.ApplyCloudSave(scriptdata, false);
 					}
-
-					var scriptdata = JSON.Parse(saveData);
-
-					GameManager.CurrentGameState.ApplyCloudSave(scriptdata, false);
 				}
 
                 GetLoginBonusInfo(response);

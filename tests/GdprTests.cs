@@ -1,5 +1,3 @@
-using System.IO;
-using Host;
 using Xunit;
 
 public class GdprTests
@@ -7,23 +5,15 @@ public class GdprTests
     [Fact]
     public void ChildSkipsThePrivacyPolicyAndNonEuWinsWhenBothRegionsAreTicked()
     {
-        var output = new StringWriter();
-        var game = new Game(Play.NewDataFolder(), output);
-        foreach (var line in new[]
-                 {
-                     "click EnglishButton", "wait 0.1", "toggle EuToggle", "toggle NonEuToggle", "wait 0.1",
-                     "click LocationConfirmButton", "wait 0.1", "show", "toggle YoungerToggle", "wait 0.1",
-                     "click AgeConfirmButton", "wait 0.1"
-                 })
-        {
-            game.Execute(line);
-        }
+        using var game = new LocalGame();
+        var output = game.Run("click EnglishButton", "wait 0.1", "toggle EuToggle", "toggle NonEuToggle", "wait 0.1",
+            "click LocationConfirmButton", "wait 0.1", "show", "toggle YoungerToggle", "wait 0.1", "click AgeConfirmButton", "wait 0.1");
 
-        Assert.Contains("AgeQuestion: \"Are you younger than 13 years old?\"", output.ToString());
-        Assert.DoesNotContain("PolicyConfirmButton", output.ToString());
+        Assert.Contains("AgeQuestion: \"Are you younger than 13 years old?\"", output);
+        Assert.DoesNotContain("PolicyConfirmButton", output);
         Assert.True(GdprPrefsManager.IsPlayerChild());
         Assert.True(GdprPrefsManager.IsGdprGatePassed());
-        game.Wait(0.1f);
+        game.Run("wait 0.1");
         Assert.Equal(1, UnityEngine.Engine.ActiveScene);
     }
 

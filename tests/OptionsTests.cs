@@ -2,38 +2,28 @@ using System.IO;
 using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using GameSparks.Core;
-using Host;
 using InGameAudio;
 using PaperPlaneTools;
 using Xunit;
 
 public class OptionsTests : System.IDisposable
 {
-    private readonly StringWriter _output = new StringWriter();
-    private readonly StringWriter _errors = new StringWriter();
-    private Game _game;
-
-    public OptionsTests()
-    {
-        System.Console.SetError(_errors);
-    }
+    private LocalGame _game;
 
     public void Dispose()
     {
-        Assert.False(_errors.ToString().Contains("Exception"), _errors.ToString());
+        _game.Dispose();
     }
 
     private string Run(params string[] commands)
     {
-        _output.GetStringBuilder().Clear();
-        foreach (var command in commands) _game.Execute(command);
-        return _output.ToString();
+        return _game.Run(commands);
     }
 
     private void StartInOptions(string data)
     {
-        _game = new Game(data, _output);
-        Run(Play.Gate);
+        _game?.Dispose();
+        _game = LocalGame.InMainMenu(data);
         Run("click OptionsButton", "wait 1");
     }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +16,48 @@ using Xunit;
 /// </summary>
 public static class Play
 {
+    /// <summary>Where no backend listens: a device without network, unless a test starts one.</summary>
+    private static readonly string Offline = "http://127.0.0.1:" + FreePort() + "/";
+
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void StartOffline()
+    {
+        Environment.SetEnvironmentVariable("GAMESPARKS_URL", Offline);
+    }
+
+    /// <summary>The backend stand-in on a free loopback port, for the game here and the hosts started until it is disposed.</summary>
+    public static OnlineBackend Backend()
+    {
+        return new OnlineBackend("http://127.0.0.1:" + FreePort() + "/");
+    }
+
+    public sealed class OnlineBackend : IDisposable
+    {
+        public OnlineBackend(string url)
+        {
+            Server = new GameSparksServer.GameSparksBackend(url);
+            Server.Start();
+            Environment.SetEnvironmentVariable("GAMESPARKS_URL", url);
+        }
+
+        public GameSparksServer.GameSparksBackend Server { get; }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            Environment.SetEnvironmentVariable("GAMESPARKS_URL", Offline);
+        }
+    }
+
+    private static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
     public static string NewDataFolder()
     {
         var folder = Path.Combine(Path.GetTempPath(), "flagquiz-tests", Guid.NewGuid().ToString("N"));
@@ -27,7 +70,7 @@ public static class Play
     {
         using (var session = new HostSession(dataFolder))
         {
-            return string.Concat(commands.Select(session.Run));
+            return session.Run(commands);
         }
     }
 
@@ -43,17 +86,78 @@ public static class Play
     public static HostSession InMainMenu(string dataFolder = null, string adResult = null)
     {
         var session = new HostSession(dataFolder ?? NewDataFolder(), adResult);
-        foreach (var command in Gate) session.Run(command);
+        session.Run(Gate);
         return session;
     }
 
-    /// <summary>From the main menu into a running single-player game.</summary>
-    public static void StartQuiz(HostSession session)
+    /// <summary>Coins and experience on the device before the game starts.</summary>
+    public static string DeviceWith(int coins, int xp = 0)
     {
-        session.Run("click StartGameButton");
-        session.Run("wait 1");
-        session.Run("click StartButton");
-        session.Run("wait 3");
+        var data = Play.NewDataFolder();
+        using (var session = InMainMenu(data))
+        {
+        }
+        Engine.Reset();
+        Engine.DataFolder = data;
+        var manager = new GameObject("GameManager").AddComponent<GameManager>();
+        new GameObject("GSAuthentication").AddComponent<GSAuthentication>();
+        GameManager.AvailableCoins = coins;
+        GameManager.CurrentGameState.IncreaseXpAndCheckLevelup(xp);
+        Engine.Reset();
+        return data;
+    }
+
+    /// <summary>One right answer, then a wrong one: the game is over with one point.</summary>
+    public static void PlayToGameOverWithOnePoint(IDevice session)
+    {
+        session.Answer(true);
+        session.Run("wait 6");
+        session.Answer(false);
+        session.Run("wait 6");
+    }
+
+    /// <summary>Sends a request to the backend as the client does, e.g. to set up other players.</summary>
+    public static JsonObject Request(OnlineBackend backend, JsonObject request)
+    {
+        using (var client = new System.Net.Http.HttpClient())
+        {
+            var content = new System.Net.Http.StringContent(request.ToJsonString(), Encoding.UTF8, "application/json");
+            var reply = client.PostAsync(backend.Server.Url + "rs", content).Result.Content.ReadAsStringAsync().Result;
+            return JsonNode.Parse(reply).AsObject();
+        }
+    }
+
+    /// <summary>Another player, signed in on a device of its own, with a username; gives back its auth token.</summary>
+    public static string OtherPlayer(OnlineBackend backend, string name, string password = "secret")
+    {
+        var token = (string)Request(backend, new JsonObject { ["@class"] = ".DeviceAuthenticationRequest", ["deviceId"] = Guid.NewGuid().ToString() })["authToken"];
+        Request(backend, new JsonObject { ["@class"] = ".ChangeUserDetailsRequest", ["authToken"] = token, ["userName"] = name, ["displayName"] = name, ["newPassword"] = password });
+        return token;
+    }
+
+    /// <summary>From the main menu into a running single-player game.</summary>
+    public static void StartQuiz(IDevice device)
+    {
+        device.Run("click StartGameButton", "wait 1", "click StartButton", "wait 3");
+    }
+
+    private static readonly Lazy<ILookup<string, string>> FlagNames = new Lazy<ILookup<string, string>>(ReadFlagNames);
+
+    /// <summary>The answer button that names the flag shown (as a player sees it), or one that does not.</summary>
+    public static string Choice(string shown, bool right)
+    {
+        var flag = shown.Split('\n').Single(l => l.Contains("[image] Flag ")).Trim().Split(' ')[2];
+        return shown.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("[button] Choice"))
+            .First(l => FlagNames.Value[flag].Any(n => l.Contains("\"" + n + "\"")) == right).Split(' ')[1];
+    }
+
+    private static ILookup<string, string> ReadFlagNames()
+    {
+        var names = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "countrydata_*.json")
+            .SelectMany(file => JsonDocument.Parse(File.ReadAllText(file)).RootElement.GetProperty("countries").EnumerateArray())
+            .SelectMany(country => new[] { "countryFlags", "historicFlags", "provincialFlags", "militaryFlags" }
+                .SelectMany(kind => country.GetProperty(kind).EnumerateArray()));
+        return names.ToLookup(f => f.GetProperty("image").GetString(), f => f.GetProperty("name").GetString());
     }
 
     /// <summary>A fresh device in this process: an empty data folder and no objects.</summary>
@@ -72,11 +176,22 @@ public static class Play
     }
 }
 
+/// <summary>A device the test plays on: the host program in its own process, or the game in this one.</summary>
+public interface IDevice : IDisposable
+{
+    string DataFolder { get; }
+
+    /// <summary>Runs the commands; gives back what the game printed for them.</summary>
+    string Run(params string[] commands);
+
+    /// <summary>Clicks the answer that names the flag shown, or one that does not.</summary>
+    string Answer(bool right);
+}
+
 /// <summary>The host program in its own process, played one command at a time.</summary>
-public sealed class HostSession : IDisposable
+public sealed class HostSession : IDevice
 {
     private const string Marker = "__end";
-    private static readonly Lazy<ILookup<string, string>> FlagNames = new Lazy<ILookup<string, string>>(ReadFlagNames);
     private readonly Process _process;
     private readonly StringBuilder _errors = new StringBuilder();
 
@@ -101,28 +216,25 @@ public sealed class HostSession : IDisposable
 
     public string DataFolder { get; }
 
-    /// <summary>One command; gives back what the game printed for it.</summary>
-    public string Run(string command)
+    public string Run(params string[] commands)
     {
-        _process.StandardInput.WriteLine(command);
-        _process.StandardInput.WriteLine(Marker);
         var output = new StringBuilder();
-        string line;
-        while ((line = _process.StandardOutput.ReadLine()) != null && !line.Contains("unknown command " + Marker))
+        foreach (var command in commands)
         {
-            output.AppendLine(line);
+            _process.StandardInput.WriteLine(command);
+            _process.StandardInput.WriteLine(Marker);
+            string line;
+            while ((line = _process.StandardOutput.ReadLine()) != null && !line.Contains("unknown command " + Marker))
+            {
+                output.AppendLine(line);
+            }
         }
         return output.ToString();
     }
 
-    /// <summary>Clicks the answer that names the flag shown, or one that does not.</summary>
     public string Answer(bool right)
     {
-        var shown = Run("show");
-        var flag = shown.Split('\n').Single(l => l.Contains("[image] Flag ")).Trim().Split(' ')[2];
-        var choice = shown.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("[button] Choice"))
-            .First(l => FlagNames.Value[flag].Any(n => l.Contains("\"" + n + "\"")) == right).Split(' ')[1];
-        return Run("click " + choice);
+        return Run("click " + Play.Choice(Run("show"), right));
     }
 
     public void Dispose()
@@ -131,13 +243,49 @@ public sealed class HostSession : IDisposable
         _process.WaitForExit();
         lock (_errors) Assert.False(_errors.ToString().Contains("Exception"), _errors.ToString());
     }
+}
 
-    private static ILookup<string, string> ReadFlagNames()
+/// <summary>The game in this process, as the host joins it, played one command at a time.</summary>
+public sealed class LocalGame : IDevice
+{
+    private readonly StringWriter _output = new StringWriter();
+    private readonly StringWriter _errors = new StringWriter();
+    private readonly Host.Game _game;
+
+    public LocalGame(string dataFolder = null)
     {
-        var names = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "countrydata_*.json")
-            .SelectMany(file => JsonDocument.Parse(File.ReadAllText(file)).RootElement.GetProperty("countries").EnumerateArray())
-            .SelectMany(country => new[] { "countryFlags", "historicFlags", "provincialFlags", "militaryFlags" }
-                .SelectMany(kind => country.GetProperty(kind).EnumerateArray()));
-        return names.ToLookup(f => f.GetProperty("image").GetString(), f => f.GetProperty("name").GetString());
+        DataFolder = dataFolder ?? Play.NewDataFolder();
+        Console.SetError(_errors);
+        _game = new Host.Game(DataFolder, _output);
+    }
+
+    public string DataFolder { get; }
+
+    /// <summary>A device that has passed the first launch and plays from the main menu.</summary>
+    public static LocalGame InMainMenu(string dataFolder = null)
+    {
+        var game = new LocalGame(dataFolder);
+        game.Run(Play.Gate);
+        return game;
+    }
+
+    public string Answer(bool right)
+    {
+        return Run("click " + Play.Choice(Run("show"), right));
+    }
+
+    public string Run(params string[] commands)
+    {
+        _output.GetStringBuilder().Clear();
+        foreach (var command in commands)
+        {
+            _game.Execute(command);
+        }
+        return _output.ToString();
+    }
+
+    public void Dispose()
+    {
+        Assert.False(_errors.ToString().Contains("Exception"), _errors.ToString());
     }
 }

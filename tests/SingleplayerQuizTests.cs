@@ -4,31 +4,6 @@ using Xunit;
 
 public class SingleplayerQuizTests
 {
-    /// <summary>Coins and experience on the device before the game starts.</summary>
-    private static string DeviceWith(int coins, int xp = 0)
-    {
-        var data = Play.NewDataFolder();
-        using (var session = Play.InMainMenu(data))
-        {
-        }
-        Engine.Reset();
-        Engine.DataFolder = data;
-        var manager = new GameObject("GameManager").AddComponent<GameManager>();
-        new GameObject("GSAuthentication").AddComponent<GSAuthentication>();
-        GameManager.AvailableCoins = coins;
-        GameManager.CurrentGameState.IncreaseXpAndCheckLevelup(xp);
-        Engine.Reset();
-        return data;
-    }
-
-    private static void PlayToGameOverWithOnePoint(HostSession session)
-    {
-        session.Answer(true);
-        session.Run("wait 6");
-        session.Answer(false);
-        session.Run("wait 6");
-    }
-
     [Fact]
     public void RightAnswerScoresAndAWrongOneEndsTheGameWithItsResultsKept()
     {
@@ -100,7 +75,7 @@ public class SingleplayerQuizTests
     [Fact]
     public void JokerCostsEightThenSixteenThenTwentyFourAndLocksWhenCoinsRunShort()
     {
-        using (var session = new HostSession(DeviceWith(48)))
+        using (var session = new HostSession(Play.DeviceWith(48)))
         {
             session.Run("wait 1");
             Play.StartQuiz(session);
@@ -128,7 +103,7 @@ public class SingleplayerQuizTests
         using (var session = Play.InMainMenu())
         {
             Play.StartQuiz(session);
-            PlayToGameOverWithOnePoint(session);
+            Play.PlayToGameOverWithOnePoint(session);
             session.Run("click RateLaterButton");
             session.Run("click ContinueButton");
             session.Run("wait 1");
@@ -156,7 +131,7 @@ public class SingleplayerQuizTests
         using (var session = Play.InMainMenu(null, adResult))
         {
             Play.StartQuiz(session);
-            PlayToGameOverWithOnePoint(session);
+            Play.PlayToGameOverWithOnePoint(session);
             session.Run("click RateLaterButton");
             session.Run("click DoubleCoinButton");
             session.Run("wait 1");
@@ -179,11 +154,11 @@ public class SingleplayerQuizTests
     [InlineData(248, "AchievementTitle: \"Level up!\"", "AchievementText: \"2\"")]
     public void LevelUpAtGameOverShowsItsPopup(int xpBefore, string title, string detail)
     {
-        using (var session = new HostSession(DeviceWith(0, xpBefore)))
+        using (var session = new HostSession(Play.DeviceWith(0, xpBefore)))
         {
             session.Run("wait 1");
             Play.StartQuiz(session);
-            PlayToGameOverWithOnePoint(session);
+            Play.PlayToGameOverWithOnePoint(session);
             var gameOver = session.Run("show");
             Assert.Contains(title, gameOver);
             Assert.Contains(detail, gameOver);

@@ -120,6 +120,11 @@ namespace GameSparks.Core
                 {
                     SignedIn(reply);
                 }
+                else if (reply?["error"]?["authentication"] != null)
+                {
+                    // The backend no longer knows this sign-in: the device has to sign in again.
+                    Device.Remove("authToken");
+                }
                 replyHandler(reply ?? TimeoutReply());
             });
         }
