@@ -29,6 +29,7 @@ namespace Host
             var loginBonus = Ui.Button("LoginBonusButton", canvas, "Bonus").gameObject.AddComponent<LoginBonusButton>();
             loginBonus.LoginBonusPopupPrefab = Engine.BuildAsset(Prefabs.LoginBonusPopup);
             Ui.Button("OptionsButton", canvas, "Options").gameObject.AddComponent<OptionsButton>();
+            Ui.Button("AccountButton", canvas, "Account").gameObject.AddComponent<SocialMediaSync>();
 
             var indicator = Ui.Add<ConnectingIndicator>("ConnectingIndicator", canvas);
             indicator.TextIndicator = Ui.Text("ConnectingText", indicator.transform, "Connecting...");

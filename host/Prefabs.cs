@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>The prefabs under their Resources paths.</summary>
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
@@ -14,6 +14,7 @@ namespace Host
             Resources.Register("Prefabs/SelectLanguagePrefab", Engine.BuildAsset(SelectLanguagePrefab));
             Resources.Register("Prefabs/SetUsernamePrefab", Engine.BuildAsset(SetUsernamePrefab));
             Resources.Register("Prefabs/LoginBonusOverviewPrefab", Engine.BuildAsset(LoginBonusOverviewPrefab));
+            Resources.Register("Prefabs/AccountSyncPrefab", Engine.BuildAsset(AccountSyncPrefab));
         }
 
         /// <summary>The username panel; the input field's typing is wired to the panel's check.</summary>
