@@ -15,6 +15,82 @@ namespace Host
             Resources.Register("Prefabs/SetUsernamePrefab", Engine.BuildAsset(SetUsernamePrefab));
             Resources.Register("Prefabs/LoginBonusOverviewPrefab", Engine.BuildAsset(LoginBonusOverviewPrefab));
             Resources.Register("Prefabs/AccountSyncPrefab", Engine.BuildAsset(AccountSyncPrefab));
+            Resources.Register("Prefabs/ExperiencePrefab", Engine.BuildAsset(ExperiencePrefab));
+            Resources.Register("Prefabs/DownloadingDataPrefab", Engine.BuildAsset(DownloadingDataPrefab));
+        }
+
+        private static GameObject ExperiencePrefab()
+        {
+            var screen = Ui.Add<ExperienceScreenHandler>("ExperiencePrefab", null);
+            screen.Container = Ui.Object("ExperienceContainer", screen.transform);
+            screen.DescriptionText = Ui.Text("ExperienceDescription", screen.Container.transform);
+            screen.XpBarImage = Ui.Image("ExperienceXpBar", screen.Container.transform);
+            screen.XpBarText = Ui.Text("ExperienceXpBarText", screen.Container.transform);
+            return screen.gameObject;
+        }
+
+        private static GameObject DownloadingDataPrefab()
+        {
+            var screen = Ui.Add<DownloadingScreenHandler>("DownloadingDataPrefab", null);
+            screen.TitleText = Ui.Text("DownloadingTitle", screen.transform);
+            screen.DescriptionText = Ui.Text("DownloadingDescription", screen.transform);
+            screen.CancelButton = Ui.Button("CancelDownloadButton", screen.transform, "").Localized("No");
+            screen.CancelButton.gameObject.SetActive(false);
+            return screen.gameObject;
+        }
+
+        /// <summary>One duel in the lists: matching, running, finished or an invitation.</summary>
+        public static GameObject DuelEntry()
+        {
+            var duel = Ui.Add<MultiplayerChallengeObject>("Duel", null);
+            var root = duel.transform;
+            duel.ContextSensitiveButton = Ui.Button("DuelButton", root, "Open");
+
+            duel.MatchingGameObject = Ui.Localized("Matching", root, "Matching", false).gameObject;
+
+            duel.ActiveRoundGameObject = Ui.Object("ActiveRound", root, false);
+            var active = duel.ActiveRoundGameObject.transform;
+            duel.YourTurnGameObject = Ui.Text("YourTurn", active, "Your turn", false).gameObject;
+            duel.WaitinGameObject = Ui.Localized("WaitingForOpponent", active, "Waiting", false).gameObject;
+            duel.OpponentNameTmp = Ui.Text("OpponentName", active);
+            duel.RoundTmp = Ui.Text("Round", active);
+            duel.MyScoreTmp = Ui.Text("MyScore", active);
+            duel.OpponentScoreTmp = Ui.Text("OpponentScore", active);
+
+            duel.FinishedRoundGameObject = Ui.Object("FinishedRound", root, false);
+            var finished = duel.FinishedRoundGameObject.transform;
+            duel.WonGameObject = Ui.Text("Won", finished, "Won", false).gameObject;
+            duel.LostGameObject = Ui.Text("Lost", finished, "Lost", false).gameObject;
+            duel.DrawnGameObject = Ui.Text("Drawn", finished, "Drawn", false).gameObject;
+            duel.FinOpponentNameTmp = Ui.Text("FinOpponentName", finished);
+            duel.FinMyScoreTmp = Ui.Text("FinMyScore", finished);
+            duel.FinOpponentScoreTmp = Ui.Text("FinOpponentScore", finished);
+            duel.RematchButton = Ui.Button("RematchButton", finished, "").Localized("Rematch");
+
+            duel.OpenChallengeGameObject = Ui.Object("Invitation", root, false);
+            duel.ChallengeNameTmp = Ui.Text("ChallengerName", duel.OpenChallengeGameObject.transform);
+            duel.AcceptButton = Ui.Button("AcceptButton", duel.OpenChallengeGameObject.transform, "").Localized("Yes");
+            duel.DeclineButton = Ui.Button("DeclineButton", duel.OpenChallengeGameObject.transform, "").Localized("No");
+            return duel.gameObject;
+        }
+
+        /// <summary>A friend in the friends list, with the button that challenges it.</summary>
+        public static GameObject FriendEntry()
+        {
+            var friend = Ui.Add<FriendObject>("Friend", null);
+            friend.FriendName = Ui.Text("FriendName", friend.transform);
+            friend.ChallengeButton = Ui.Button("ChallengeFriendButton", friend.transform, "").Localized("Play Duel");
+            return friend.gameObject;
+        }
+
+        /// <summary>A friend request to accept or decline.</summary>
+        public static GameObject PendingFriendEntry()
+        {
+            var pending = Ui.Add<PendingFriendObject>("PendingFriend", null);
+            pending.FriendName = Ui.Text("PendingFriendName", pending.transform);
+            pending.AcceptFriendButton = Ui.Button("AcceptFriendButton", pending.transform, "").Localized("Yes");
+            pending.DeclineFriendButton = Ui.Button("DeclineFriendButton", pending.transform, "").Localized("No");
+            return pending.gameObject;
         }
 
         /// <summary>The username panel; the input field's typing is wired to the panel's check.</summary>

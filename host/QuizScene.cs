@@ -22,12 +22,7 @@ namespace Host
             quiz.TimeLeftText = Ui.Text("TimeLeftText", canvas);
             quiz.TimeLeftFillbar = Ui.Image("TimeLeftFillbar", canvas);
             quiz.CountdownText = Ui.Text("CountdownText", canvas, "", false);
-            quiz.ChoiceButtons = new Button[4];
-            for (var i = 0; i < 4; i++)
-            {
-                quiz.ChoiceButtons[i] = Ui.Button("Choice" + (i + 1), canvas, "");
-                quiz.ChoiceButtons[i].gameObject.AddComponent<Image>();
-            }
+            quiz.ChoiceButtons = ChoiceButtons(canvas);
             quiz.RemoveWrongAnswersButton = Ui.Button("RemoveWrongAnswersButton", canvas, "50/50");
             quiz.RemoveWrongAnswersButton.gameObject.AddComponent<Image>();
             quiz.RemoveWrongAnswersText = Ui.Text("RemoveWrongAnswersText", canvas);

@@ -17,6 +17,9 @@ namespace Host
             Engine.RegisterScene(0, SplashScreen);
             Engine.RegisterScene(1, MainMenu);
             Engine.RegisterScene(2, SingleplayerGame);
+            Engine.RegisterScene(3, MultiplayerMenu);
+            Engine.RegisterScene(4, MultiplayerOverview);
+            Engine.RegisterScene(5, MultiplayerGame);
             Engine.RegisterScene(6, OptionsMenu);
             Prefabs.Register();
         }
@@ -32,7 +35,10 @@ namespace Host
             Ui.Object("HeyzapStarter", null).AddComponent<HeyzapStarter>();
             Ui.Object("GooglePlayController", null).AddComponent<GooglePlayController>();
             Ui.Object("GSAuthentication", null).AddComponent<GSAuthentication>();
-            Ui.Object("MultiplayerGameManager", null).AddComponent<MultiplayerGameManager>();
+            var multiplayer = Ui.Add<MultiplayerGameManager>("MultiplayerGameManager", null);
+            multiplayer.BigMultiplayerChallengeGameObject = Engine.BuildAsset(Prefabs.DuelEntry);
+            multiplayer.MultiplayerGameFriendGameObject = Engine.BuildAsset(Prefabs.FriendEntry);
+            multiplayer.MultiplayerGamePendingFriendGameObject = Engine.BuildAsset(Prefabs.PendingFriendEntry);
             Ui.Object("QuizdataDownloaderService", null).AddComponent<QuizdataDownloaderService>();
             Ui.Object("ImageDownloaderService", null).AddComponent<ImageDownloaderService>();
 

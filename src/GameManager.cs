@@ -38,7 +38,6 @@ public class GameManager : MonoBehaviour
     public static GameState CurrentGameState;
     public static Random RandomGenerator = new Random();
 
-    public static CountryContainer CountryContainer;
     public static ItemContainer ItemContainer;
     public static bool RunningGoodCountryData;
     public static bool RunningGoodItemData;
@@ -78,6 +77,20 @@ public class GameManager : MonoBehaviour
 
     private static readonly Queue<QuizRound> PreparedRounds = new Queue<QuizRound>();
     private static string _loadedLanguage;
+    private static CountryContainer _countryContainer;
+
+    /// <summary>
+    /// The country data of the selected language, loaded on first use and again after the player
+    /// picks another language.
+    /// </summary>
+    public static CountryContainer CountryContainer
+    {
+        get
+        {
+            LoadQuestionDataOfSelectedLanguage();
+            return _countryContainer;
+        }
+    }
 
     public static int AvailableCoins
     {
@@ -191,8 +204,8 @@ public class GameManager : MonoBehaviour
     public static void ReInitializeQuestionData()
     {
         _loadedLanguage = PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language);
-        CountryContainer = new CountryContainer();
-        CountryContainer.Load();
+        _countryContainer = new CountryContainer();
+        _countryContainer.Load();
         ItemContainer = new ItemContainer();
         ItemContainer.Load();
 
@@ -200,17 +213,16 @@ public class GameManager : MonoBehaviour
         RefillPreparedQuizRounds();
     }
 
-    /// <summary>
-    /// The data is loaded on first use and again after the player picks another language.
-    /// </summary>
-    public static void RefillPreparedQuizRounds()
+    private static void LoadQuestionDataOfSelectedLanguage()
     {
-        if (CountryContainer == null || _loadedLanguage != PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language))
+        if (_countryContainer == null || _loadedLanguage != PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language))
         {
             ReInitializeQuestionData();
-            return;
         }
+    }
 
+    public static void RefillPreparedQuizRounds()
+    {
         while (PreparedRounds.Count < PreparedQuizRounds)
         {
             PreparedRounds.Enqueue(new QuizRound((QuestionType) RandomGenerator.Next(4)));
@@ -219,6 +231,7 @@ public class GameManager : MonoBehaviour
 
     public static QuizRound GetQuizRound()
     {
+        LoadQuestionDataOfSelectedLanguage();
         RefillPreparedQuizRounds();
         return PreparedRounds.Dequeue();
     }

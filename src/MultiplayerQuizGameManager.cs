@@ -245,6 +245,10 @@ public class MultiplayerQuizGameManager : MonoBehaviour
     /// </summary>
     void PrepareQuizInterface()
     {
+        // Buttons hidden by the hint are shown again first, so their labels can be found and
+        // filled.
+        ActivateButtons();
+
         // Prepare question & buttons for the round's question type
         switch (_currentQuizRound.QuestionType)
         {
@@ -265,7 +269,6 @@ public class MultiplayerQuizGameManager : MonoBehaviour
         }
 
         FlagTextureSwitcher.SetFlag(_currentQuizRound.ActiveFlag.ImageFileName);
-        ActivateButtons();
     }
 
     void StartTimerTween()
