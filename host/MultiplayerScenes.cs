@@ -19,6 +19,9 @@ namespace Host
             var friendsHeader = Ui.Text("FriendsHeader", canvas, "Friends", false).gameObject;
 
             var findDuel = Ui.Object("FindDuelPanel", canvas);
+            var duelsHint = Ui.Text("DuelsHint", canvas, "Your turn first, then the opponents' turns.").gameObject;
+            var invitations = Ui.Object("InvitationsPanel", canvas, false);
+            Ui.Text("InvitationsHint", invitations.transform, "Invitations come first in the list.");
             var challengesPanel = Ui.Object("ChallengesPanel", canvas);
             var challenges = Ui.Add<UniversalChallengesContainerUpdater>("Challenges", challengesPanel.transform);
             challenges.PlayGameButton = Ui.Button("PlayGameButton", findDuel.transform, "");
@@ -26,14 +29,14 @@ namespace Host
             var alternative = Ui.Add<AlternativeUIHandler>("AlternativeUI", canvas);
             alternative.FinishedMatchesGameObject = Ui.Object("FinishedPanel", canvas, false);
             alternative.FinishedMatchesButton = Ui.Button("FinishedMatchesButton", alternative.transform, "Finished");
-            Ui.Text("FinishedCounter", alternative.FinishedMatchesButton.transform).gameObject.AddComponent<FinishedGamesCounter>();
+            Ui.Text("FinishedCounter", alternative.transform).gameObject.AddComponent<FinishedGamesCounter>();
             alternative.FinishedMatchesBackButton = Ui.Button("FinishedBackButton", alternative.FinishedMatchesGameObject.transform, "Back");
             Ui.Add<FinishedChallengesContainerUpdater>("FinishedChallenges", alternative.FinishedMatchesGameObject.transform).UiHandler = alternative;
 
             alternative.FriendsGameObject = Ui.Object("FriendsPanel", canvas, false);
             var friendsPanel = alternative.FriendsGameObject.transform;
             alternative.FriendsButton = Ui.Button("FriendsButton", alternative.transform, "Friends");
-            Ui.Text("FriendRequestCounter", alternative.FriendsButton.transform).gameObject.AddComponent<PendingFriendsCounter>();
+            Ui.Text("FriendRequestCounter", alternative.transform).gameObject.AddComponent<PendingFriendsCounter>();
             alternative.FriendsBackButton = Ui.Button("FriendsBackButton", friendsPanel, "Back");
             var friends = Ui.Add<FriendsContainerUpdater>("Friends", friendsPanel);
             friends.UiHandler = alternative;
@@ -41,21 +44,22 @@ namespace Host
             friends.FriendErrorText = Ui.Text("FriendErrorText", friendsPanel);
             friends.AddFriendButton = Ui.Button("AddFriendButton", friendsPanel, "Add friend");
 
-            // The view toggles: each shows its panel with its header and hides the others.
+            // The view toggles: each shows its panel with its header and hides the others; the duel
+            // list shows the invitations first, so their view keeps the list and changes the hints.
             var toggleFinished = Ui.Button("ToggleFinishedButton", canvas, "Finished").gameObject.AddComponent<ToggleFinishedButton>();
             toggleFinished.FinishedGamesGameObject = alternative.FinishedMatchesGameObject;
             toggleFinished.FinishedHeader = finishedHeader;
             toggleFinished.ActiveGameObject = challengesPanel;
             toggleFinished.ActiveHeader = duelsHeader;
-            toggleFinished.WaitingGameObject = findDuel;
+            toggleFinished.WaitingGameObject = invitations;
             toggleFinished.WaitingHeader = invitationsHeader;
             toggleFinished.FriendsGameObject = alternative.FriendsGameObject;
             toggleFinished.FriendsHeader = friendsHeader;
 
             var toggleInvitations = Ui.Button("ToggleInvitationsButton", canvas, "Invitations").gameObject.AddComponent<ToggleInvitationsButton>();
-            toggleInvitations.InvitationsGameObject = challengesPanel;
+            toggleInvitations.InvitationsGameObject = invitations;
             toggleInvitations.WaitingHeader = invitationsHeader;
-            toggleInvitations.ActiveGameObject = findDuel;
+            toggleInvitations.ActiveGameObject = duelsHint;
             toggleInvitations.ActiveHeader = duelsHeader;
             toggleInvitations.FinishedGameObject = alternative.FinishedMatchesGameObject;
             toggleInvitations.FinishedHeader = finishedHeader;
@@ -69,7 +73,7 @@ namespace Host
             toggleFriends.FinishedHeader = friendsHeader;
             toggleFriends.ActiveGameObject = challengesPanel;
             toggleFriends.ActiveHeader = duelsHeader;
-            toggleFriends.WaitingGameObject = findDuel;
+            toggleFriends.WaitingGameObject = invitations;
             toggleFriends.WaitingHeader = invitationsHeader;
             toggleFriends.FriendsGameObject = alternative.FinishedMatchesGameObject;
             toggleFriends.FriendsHeader = finishedHeader;

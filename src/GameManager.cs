@@ -199,7 +199,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Loads the country and item data of the selected language and prepares new rounds from it.
+    /// Loads the country and item data of the selected language; rounds are prepared from it as
+    /// they are asked for.
     /// </summary>
     public static void ReInitializeQuestionData()
     {
@@ -210,7 +211,6 @@ public class GameManager : MonoBehaviour
         ItemContainer.Load();
 
         PreparedRounds.Clear();
-        RefillPreparedQuizRounds();
     }
 
     private static void LoadQuestionDataOfSelectedLanguage()

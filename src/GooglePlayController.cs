@@ -51,7 +51,28 @@ public class GooglePlayController : MonoBehaviour
         }
     }
 
-    public void UnlockAchievement(Achievements achievement)
+    /// <summary>
+    /// A device whose account is synced with Google signs in to Play Games at start;
+    /// GSAuthentication then signs in through Google.
+    /// </summary>
+    private void Start()
+    {
+        if (PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.GoogleSynced) != 1)
+        {
+            return;
+        }
+
+        PlayGamesPlatform.Activate();
+        Social.localUser.Authenticate(success =>
+        {
+            if (success && CustomEventDelegator.Instance != null)
+            {
+                CustomEventDelegator.Instance.FireUserLoggedInToGooglePlay();
+            }
+        });
+    }
+
+        public void UnlockAchievement(Achievements achievement)
     {
         switch (achievement)
         {

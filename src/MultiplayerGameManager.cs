@@ -537,8 +537,15 @@ public class MultiplayerGameManager : MonoBehaviour
 
     private void HandleGsVersionData(ListChallengeResponse response)
     {
+        // The backend names the country data version that duels need, since rounds are exchanged
+        // by index; the data is loaded again against it, and older data is downloaded first.
+        if (response.ScriptData != null && response.ScriptData.GetInt("countryVersion") != null)
+        {
+            PlayerPrefsManager.SetInt(PlayerPrefsManager.PlayerPrefsKey.TargetCountryVersion, (int)response.ScriptData.GetInt("countryVersion"));
+        }
+        GameManager.ReInitializeQuestionData();
         GameManager.CorrectBuildVersion = true;
-        GameManager.DataReadyForMultiplayer = true;
+        GameManager.DataReadyForMultiplayer = GameManager.RunningGoodCountryData && GameManager.RunningGoodItemData;
         GameManager.MultiplayerModeBooted = true;
     }
 

@@ -10,8 +10,8 @@ public class QuizdataDownloaderService : MonoBehaviour {
 
     public static QuizdataDownloaderService Instance;
 
-    private const string ChampionsUrl = "http://www.quizdata.example/";
-    private const string ItemsUrl = "http://www.quizdata.example/";
+    private static readonly string ChampionsUrl = System.Environment.GetEnvironmentVariable("QUIZDATA_URL") ?? "http://www.quizdata.example/";
+    private static readonly string ItemsUrl = System.Environment.GetEnvironmentVariable("QUIZDATA_URL") ?? "http://www.quizdata.example/";
 
     private bool _itemdataUpdated;
     private bool _championdataUpdated;
@@ -52,10 +52,10 @@ public class QuizdataDownloaderService : MonoBehaviour {
 
     private IEnumerator<float> StartChampionDataDownloader() {
 
-        var path = Application.persistentDataPath + "/championdata/";
+        var path = Application.persistentDataPath + "/countrydata/";
         var selectedLanguage = PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language);
 
-        WWW championsUrl = new WWW(ChampionsUrl + "championdata_" + selectedLanguage + ".json");
+        WWW championsUrl = new WWW(ChampionsUrl + "countrydata_" + selectedLanguage + ".json");
         yield return Timing.WaitUntilDone(championsUrl);
 
         // On success the file is saved before the external version is set to the target version,
@@ -63,7 +63,7 @@ public class QuizdataDownloaderService : MonoBehaviour {
         if (championsUrl.error == null) {
             var responseChampionJson = championsUrl.text;
             System.IO.Directory.CreateDirectory(path);
-            System.IO.File.WriteAllText(path + "championdata_" + selectedLanguage + ".json", responseChampionJson);
+            System.IO.File.WriteAllText(path + "countrydata_" + selectedLanguage + ".json", responseChampionJson);
             var targetVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.TargetCountryVersion);
             PlayerPrefsManager.SetInt(PlayerPrefsManager.PlayerPrefsKey.ExternalCountryVersion, targetVersion);
             _championdataUpdated = true;

@@ -6,11 +6,6 @@ using Xunit;
 
 public class OnlineTests
 {
-    private static string Device(string dataFolder, string key)
-    {
-        return (string)JsonNode.Parse(File.ReadAllText(Path.Combine(dataFolder, "gamesparks.json")))[key];
-    }
-
     private static string Prefs(string dataFolder)
     {
         return File.ReadAllText(Path.Combine(dataFolder, "playerprefs.json"));
@@ -41,13 +36,13 @@ public class OnlineTests
             Assert.DoesNotContain("ConnectingText", menu);
             Assert.Contains("BonusDescriptionText: \"Login streak: 1 Day!\"", menu);
         }
-        Assert.NotNull(backend.Server.PlayerById(Device(data, "userId")));
+        Assert.NotNull(backend.Server.PlayerById(Play.Device(data, "userId")));
         var prefs = JsonNode.Parse(Prefs(data));
         Assert.Equal(1, (int)prefs["ClaimedLoginDays"]);
         Assert.Equal(10, (int)prefs["Coins"]);
         Assert.True(DateTime.FromBinary(long.Parse((string)prefs["NextLoginBonus"])) > DateTime.Now);
 
-        var token = Device(data, "authToken");
+        var token = Play.Device(data, "authToken");
         using (var device = new HostSession(data))
         {
             var menu = device.Run("wait 2", "show");
@@ -58,7 +53,7 @@ public class OnlineTests
             Assert.DoesNotContain("ClaimedDay2", overview);
             Assert.Contains("NextLoginBonusDate", overview);
         }
-        Assert.Equal(token, Device(data, "authToken"));
+        Assert.Equal(token, Play.Device(data, "authToken"));
     }
 
     [Fact]
@@ -107,14 +102,14 @@ public class OnlineTests
 
         Assert.Contains("\"Username\":\"Bobby\"", Prefs(data));
         Assert.Contains("\"UsernamePasswordSet\":1", Prefs(data));
-        Assert.Equal("Bobby", backend.Server.PlayerById(Device(data, "userId")).UserName);
+        Assert.Equal("Bobby", backend.Server.PlayerById(Play.Device(data, "userId")).UserName);
 
         File.Delete(Path.Combine(data, "gamesparks.json"));
         using (var restarted = new HostSession(data))
         {
             Assert.DoesNotContain("ConnectingText", restarted.Run("wait 2", "show"));
         }
-        Assert.Equal("Bobby", backend.Server.PlayerById(Device(data, "userId")).UserName);
+        Assert.Equal("Bobby", backend.Server.PlayerById(Play.Device(data, "userId")).UserName);
     }
 
     [Fact]
@@ -125,13 +120,13 @@ public class OnlineTests
         Play.InMainMenu(data).Dispose();
         Play.OtherPlayer(backend, "Alice");
 
-        SignInAs(data, "Alice", "secret");
+        Play.SignInAs(data, "Alice", "secret");
         using (var device = new HostSession(data))
         {
             Assert.DoesNotContain("ConnectingText", device.Run("wait 2", "show"));
         }
 
-        SignInAs(data, "Alice", "wrong");
+        Play.SignInAs(data, "Alice", "wrong");
         using (var device = new HostSession(data))
         {
             Assert.Contains("ModalTitle: \"" + I2.Loc.ScriptLocalization.Wrong_credentials_title + "\"", device.Run("wait 2", "show"));
@@ -184,7 +179,7 @@ public class OnlineTests
             device.Run("wait 6");
             Play.PlayToGameOverWithOnePoint(device);
         }
-        Assert.Equal(2, backend.Server.PlayerById(Device(data, "userId")).Highscore);
+        Assert.Equal(2, backend.Server.PlayerById(Play.Device(data, "userId")).Highscore);
 
         using (var device = new HostSession(data))
         {
@@ -202,9 +197,9 @@ public class OnlineTests
         var data = Play.NewDataFolder();
         using (var device = Play.InMainMenu(data))
         {
-            var me = Device(data, "authToken");
+            var me = Play.Device(data, "authToken");
             Play.Request(backend, new JsonObject { ["@class"] = ".LogEventRequest", ["authToken"] = me, ["eventKey"] = "PostSpHighscore", ["highscore"] = 4 });
-            backend.Server.PlayerById(Device(data, "userId")).Wins = 3;
+            backend.Server.PlayerById(Play.Device(data, "userId")).Wins = 3;
 
             var single = device.Run("click LeaderboardButton", "wait 2", "show");
             Assert.Matches("Position: \"#1\"\\s+Username: \"Zed\"\\s+Score: \"9\"", single);
@@ -228,17 +223,6 @@ public class OnlineTests
         }
     }
 
-    /// <summary>A device that signs in with the username and password of another one at its next start.</summary>
-    private static void SignInAs(string data, string username, string password)
-    {
-        File.Delete(Path.Combine(data, "gamesparks.json"));
-        var prefs = JsonNode.Parse(Prefs(data));
-        prefs["UsernamePasswordSet"] = 1;
-        prefs["Username"] = username;
-        prefs["GeneratedPassword"] = password;
-        File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs.ToJsonString());
-    }
-
     [Fact]
     public void CloudSaveBringsTheProgressToAnotherDeviceUnlessItIsSwitchedOff()
     {
@@ -249,12 +233,12 @@ public class OnlineTests
             RegisterAfterFirstGame(device, "Alice");
         }
         var password = (string)JsonNode.Parse(Prefs(first))["GeneratedPassword"];
-        var cloudSave = backend.Server.PlayerById(Device(first, "userId")).CloudSave;
+        var cloudSave = backend.Server.PlayerById(Play.Device(first, "userId")).CloudSave;
         Assert.Contains("\"h\":1", cloudSave);
 
         var second = Play.NewDataFolder();
         Play.InMainMenu(second).Dispose();
-        SignInAs(second, "Alice", password);
+        Play.SignInAs(second, "Alice", password);
         using (var device = new HostSession(second))
         {
             var start = device.Run("wait 2", "click StartGameButton", "wait 1", "show");
@@ -267,14 +251,14 @@ public class OnlineTests
         {
             device.Run("click OptionsButton", "wait 1", "toggle CloudSaveToggle", "click HomeButton", "wait 1");
         }
-        SignInAs(third, "Alice", password);
+        Play.SignInAs(third, "Alice", password);
         using (var device = new HostSession(third))
         {
             Assert.Contains(I2.Loc.ScriptLocalization.Local_Score + "\ue8d3\n0\"", device.Run("wait 2", "click StartGameButton", "wait 1", "show"));
             device.Run("click StartButton", "wait 3");
             Play.PlayToGameOverWithOnePoint(device);
         }
-        Assert.Equal(cloudSave, backend.Server.PlayerById(Device(first, "userId")).CloudSave);
+        Assert.Equal(cloudSave, backend.Server.PlayerById(Play.Device(first, "userId")).CloudSave);
     }
 
     [Fact]
@@ -289,7 +273,7 @@ public class OnlineTests
             Play.StartQuiz(device);
             Play.PlayToGameOverWithOnePoint(device);
         }
-        var player = backend.Server.PlayerById(Device(data, "userId"));
+        var player = backend.Server.PlayerById(Play.Device(data, "userId"));
         Assert.Contains("\"GamesparksConsentGranted\":\"granted\"", player.Consents);
         Assert.Equal(1, player.Rank);
     }

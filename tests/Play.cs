@@ -31,6 +31,51 @@ public static class Play
         return new OnlineBackend("http://127.0.0.1:" + FreePort() + "/");
     }
 
+    /// <summary>Serves the files of a folder over HTTP on loopback (the game's download addresses point here in tests).</summary>
+    public sealed class FileServer : IDisposable
+    {
+        private readonly System.Net.HttpListener _listener = new System.Net.HttpListener();
+
+        public FileServer(string folder)
+        {
+            Url = "http://127.0.0.1:" + FreePort() + "/";
+            _listener.Prefixes.Add(Url);
+            _listener.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                while (_listener.IsListening)
+                {
+                    System.Net.HttpListenerContext context;
+                    try
+                    {
+                        context = _listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    var file = Path.Combine(folder, Path.GetFileName(context.Request.Url.AbsolutePath));
+                    if (File.Exists(file))
+                    {
+                        context.Response.OutputStream.Write(File.ReadAllBytes(file));
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public string Url { get; }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+    }
+
     public sealed class OnlineBackend : IDisposable
     {
         public OnlineBackend(string url)
@@ -49,7 +94,7 @@ public static class Play
         }
     }
 
-    private static int FreePort()
+    public static int FreePort()
     {
         var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         listener.Start();
@@ -133,6 +178,33 @@ public static class Play
         var token = (string)Request(backend, new JsonObject { ["@class"] = ".DeviceAuthenticationRequest", ["deviceId"] = Guid.NewGuid().ToString() })["authToken"];
         Request(backend, new JsonObject { ["@class"] = ".ChangeUserDetailsRequest", ["authToken"] = token, ["userName"] = name, ["displayName"] = name, ["newPassword"] = password });
         return token;
+    }
+
+    /// <summary>A device that signs in with the username and password of another one at its next start.</summary>
+    public static void SignInAs(string data, string username, string password)
+    {
+        File.Delete(Path.Combine(data, "gamesparks.json"));
+        var prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+        prefs["UsernamePasswordSet"] = 1;
+        prefs["Username"] = username;
+        prefs["GeneratedPassword"] = password;
+        File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs.ToJsonString());
+    }
+
+    /// <summary>A device past the first launch whose next start signs in as a registered player of that name.</summary>
+    public static string RegisteredDevice(OnlineBackend backend, string name)
+    {
+        var data = NewDataFolder();
+        InMainMenu(data).Dispose();
+        OtherPlayer(backend, name);
+        SignInAs(data, name, "secret");
+        return data;
+    }
+
+    /// <summary>What the device keeps of its sign-in (gamesparks.json): "userId", "authToken".</summary>
+    public static string Device(string dataFolder, string key)
+    {
+        return (string)JsonNode.Parse(File.ReadAllText(Path.Combine(dataFolder, "gamesparks.json")))[key];
     }
 
     /// <summary>From the main menu into a running single-player game.</summary>

@@ -246,7 +246,12 @@ namespace GameSparksServer
                 .Where(c => c.Players.Contains(player))
                 .Where(c => states.Count == 0 || states.Any(state => InListState(c, player, state)))
                 .Select(c => (JsonNode)ChallengeJson(c));
-            return new JsonObject { ["challengeInstances"] = new JsonArray(listed.ToArray()) };
+            // The version of the country data that duels need goes with the list the game boots with.
+            return new JsonObject
+            {
+                ["challengeInstances"] = new JsonArray(listed.ToArray()),
+                ["scriptData"] = new JsonObject { ["countryVersion"] = CountryDataVersion }
+            };
         }
 
         private static bool InListState(Challenge challenge, Player player, string state)

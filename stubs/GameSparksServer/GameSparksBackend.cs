@@ -54,12 +54,24 @@ namespace GameSparksServer
         /// <summary>The server's clock in UTC (login-bonus days, challenge expiry); tests replace it to move days.</summary>
         public Func<DateTime> Now { get; set; } = () => DateTime.UtcNow;
 
+        /// <summary>The version of the country data that duels need (the setting QUIZDATA_VERSION; 1 is the data the game ships).</summary>
+        public int CountryDataVersion { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("QUIZDATA_VERSION"), out var version) ? version : 1;
+
         /// <summary>For tests: what the backend keeps of a player.</summary>
         internal Player PlayerById(string id)
         {
             lock (_lock)
             {
                 return _players.Find(p => p.Id == id);
+            }
+        }
+
+        /// <summary>For tests: queues a message as it is, its messageId included, as a backend may deliver one twice.</summary>
+        internal void QueueMessage(string userId, JsonObject message)
+        {
+            lock (_lock)
+            {
+                _players.Find(p => p.Id == userId).Messages.Add(message);
             }
         }
 
