@@ -185,9 +185,12 @@ public class AccountTests
         Assert.True(player.Links.ContainsKey("GY"));
         Assert.Equal(1, (int)Prefs(data)["GoogleSynced"]);
 
+        var userId = Device(data, "userId");
+        ForgetSignIn(data);
         using (var device = new HostSession(data))
         {
-            device.Run("wait 2");
+            Assert.DoesNotContain("ConnectingText", device.Run("wait 2", "show"));
+            Assert.Equal(userId, Device(data, "userId"));
             Assert.Contains("GoogleAccountSynced: \"" + Synced + "\"", Open(device, "GoogleAccountButton"));
             var desynced = device.Run("click DesyncGoogleAccountButton", "wait 1", "show");
             Assert.Contains("GoogleAccountSynced: \"" + NotSynced + "\"", desynced);
