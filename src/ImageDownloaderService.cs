@@ -9,7 +9,7 @@ public class ImageDownloaderService : MonoBehaviour
 {
     public static ImageDownloaderService Instance;
 
-    private string url = @"http://assets.example/lolassets/backgrounds/";
+    private string url = System.Environment.GetEnvironmentVariable("IMAGES_URL") ?? @"http://assets.example/lolassets/backgrounds/";
 
     void Start()
     {
@@ -19,6 +19,7 @@ public class ImageDownloaderService : MonoBehaviour
         {
             Instance = this;
             DontDestroyOnLoad(gameObject);
+            Timing.RunCoroutine(ImageDownloader().CancelWith(gameObject));
         }
         else
         {
