@@ -46,9 +46,14 @@ namespace Host
             Ui.Toggle("NotificationToggle", canvas).gameObject.AddComponent<NotificationToggler>();
             Ui.Text("BandwidthLabel", canvas, "Low bandwidth");
             Ui.Toggle("BandwidthToggle", canvas).gameObject.AddComponent<BandwidthToggler>();
-            Ui.Text("CloudSaveLabel", canvas, "Cloud save");
+            Ui.Localized("CloudSaveLabel", canvas, "Use Cloud Save");
             Ui.Toggle("CloudSaveToggle", canvas).gameObject.AddComponent<CloudSaveToggler>();
             Ui.Button("SelectLanguageButton", canvas, "Language").gameObject.AddComponent<ReSelectLanguage>();
+            // I2's SetLanguageTMPDropdown lists the languages and switches the texts; the handler stores the locale, as the language buttons do.
+            var languages = Ui.Add<TMPro.TMP_Dropdown>("LanguageDropdown", canvas);
+            languages.gameObject.AddComponent<I2.Loc.SetLanguageTMPDropdown>();
+            var handler = languages.gameObject.AddComponent<LanguagePrefabHandler>();
+            languages.onValueChanged.AddListener(index => handler.SetLanguage(new[] { "en_US", "de_DE", "fr_FR", "tr_TR", "ko_KR" }[System.Math.Max(index, 0)]));
             Ui.Button("DeleteSavegameButton", canvas, "Delete savegame").gameObject.AddComponent<DeleteSavegame>();
             Ui.Button("RateNowButton", canvas, "Rate").gameObject.AddComponent<RateNowButton>();
             Ui.Button("GamesparksConsentButton", canvas, "Online play consent",

@@ -16,7 +16,8 @@ namespace I2.Loc
 
         internal readonly Dictionary<string, string[]> Terms = new Dictionary<string, string[]>();
 
-        internal static LanguageSource FromJson(string json)
+        /// <summary>A source from JSON in the terms file's format; besides the terms file, a test may add one to LocalizationManager.Sources.</summary>
+        public static LanguageSource FromJson(string json)
         {
             var source = new LanguageSource();
             using (var document = JsonDocument.Parse(json))

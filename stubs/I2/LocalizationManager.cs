@@ -174,6 +174,7 @@ namespace I2.Loc
         public static void EnableChangingCultureInfo(bool bEnable)
         {
             _changeCultureInfo = bEnable;
+            InitializeIfNeeded();
             ApplyCultureInfo();
         }
 
