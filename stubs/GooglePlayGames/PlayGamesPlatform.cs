@@ -26,9 +26,6 @@ namespace GooglePlayGames
             Engine.FrameStart += RunPending;
         }
 
-        /// <summary>Setting: the account id of the local account.</summary>
-        public static string LocalAccountId { get; set; } = "local-google-player";
-
         /// <summary>Setting: the display name of the local account.</summary>
         public static string LocalUserName { get; set; } = "Local Player";
 
@@ -105,11 +102,6 @@ namespace GooglePlayGames
         public string GetUserDisplayName()
         {
             return _signedIn ? LocalUserName : string.Empty;
-        }
-
-        public string GetUserId()
-        {
-            return _signedIn ? LocalAccountId : null;
         }
 
         public void ReportScore(long score, string board, Action<bool> callback)

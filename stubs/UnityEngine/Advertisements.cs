@@ -33,10 +33,8 @@ namespace UnityEngine.Advertisements
         /// <summary>Setting: how every following ad ends (Finished, Skipped or Failed).</summary>
         public static ShowResult NextResult { get; set; } = ShowResult.Finished;
 
-        /// <summary>The placements of the ads shown, in order; ShownCount is their number.</summary>
+        /// <summary>The placements of the ads shown, in order.</summary>
         public static List<string> ShownPlacements { get; } = new List<string>();
-
-        public static int ShownCount => ShownPlacements.Count;
 
         public static bool IsReady()
         {
