@@ -26,7 +26,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void ANewDeviceSignsInWithItsBonusAndTheNextStartReusesTheSignIn()
+    public void ANewDeviceSignsInWithItsBonusTheNextStartReusesTheSignInAndASignInTheBackendForgotIsMadeAnew()
     {
         using var backend = Play.Backend();
         var data = Play.NewDataFolder();
@@ -54,6 +54,16 @@ public class OnlineTests
             Assert.Contains("NextLoginBonusDate", overview);
         }
         Assert.Equal(token, Play.Device(data, "authToken"));
+
+        using (Play.Backend())
+        using (var device = new HostSession(data))
+        {
+            var menu = device.Run("wait 2", "show");
+            Assert.DoesNotContain("ConnectingText", menu);
+            Assert.Contains("BonusDescriptionText: \"Login streak: 1 Day!\"", menu);
+            Assert.Contains("SingleplayerTab", device.Run("wait 4", "click LeaderboardButton", "wait 2", "show"));
+        }
+        Assert.NotEqual(token, Play.Device(data, "authToken"));
     }
 
     [Fact]
@@ -262,19 +272,23 @@ public class OnlineTests
     }
 
     [Fact]
-    public void ConsentsAndTheRankReachTheBackend()
+    public void ConsentsTheRankAndTheSaveOfTheLevelUpReachTheBackend()
     {
         using var backend = Play.Backend();
-        var data = Play.DeviceWith(0, 98);
+        var data = Play.DeviceWith(0, 96);
         using (var device = new HostSession(data))
         {
             device.Run("wait 2", "click OptionsButton", "wait 1", "click GamesparksConsentButton", "wait 0.1", "toggle AcceptToggle", "wait 0.1", "click ConfirmConsent", "wait 1");
             device.Run("click HomeButton", "wait 1");
             Play.StartQuiz(device);
             Play.PlayToGameOverWithOnePoint(device);
+            // The level-up game is no new highscore: only the level-up uploads the save.
+            device.Run("click RestartButton", "wait 1", "click StartButton", "wait 3");
+            Play.PlayToGameOverWithOnePoint(device);
         }
         var player = backend.Server.PlayerById(Play.Device(data, "userId"));
         Assert.Contains("\"GamesparksConsentGranted\":\"granted\"", player.Consents);
         Assert.Equal(1, player.Rank);
+        Assert.EndsWith("\"x\":0,\"r\":1}", player.CloudSave);
     }
 }

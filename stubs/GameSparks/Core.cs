@@ -4,7 +4,8 @@
 // GAMESPARKS_URL: "ping" tells whether it is reachable, "rs" answers a request, "messages" hands
 // over the player's queued messages (polled once a second of game time). Without a reachable
 // backend GS.Available stays false, as on a device without network. The device id, auth token and
-// user id are kept in the data folder (gamesparks.json), so a sign-in holds across restarts.
+// user id are kept in the data folder (gamesparks.json), so a sign-in holds across restarts while
+// the backend knows it; one that the backend has forgotten is dropped at the ping.
 // Callbacks and message listeners run on the engine's main thread at the start of a frame
 // (UnityEngine.Engine.FrameStart); the frame loop waits for a request in flight.
 using System;
@@ -123,7 +124,7 @@ namespace GameSparks.Core
                 else if (reply?["error"]?["authentication"] != null)
                 {
                     // The backend no longer knows this sign-in: the device has to sign in again.
-                    Device.Remove("authToken");
+                    SignedOut();
                 }
                 replyHandler(reply ?? TimeoutReply());
             });
@@ -174,6 +175,19 @@ namespace GameSparks.Core
         {
             Device["authToken"] = (string)reply["authToken"];
             Device["userId"] = (string)reply["userId"];
+            SaveDevice();
+        }
+
+        /// <summary>A sign-in that the backend does not know is dropped, here and in the data folder.</summary>
+        private static void SignedOut()
+        {
+            Device.Remove("authToken");
+            Device.Remove("userId");
+            SaveDevice();
+        }
+
+        private static void SaveDevice()
+        {
             Directory.CreateDirectory(_deviceFolder);
             File.WriteAllText(Path.Combine(_deviceFolder, "gamesparks.json"), Device.ToJsonString());
         }
@@ -252,7 +266,14 @@ namespace GameSparks.Core
                 {
                     using (var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
                     {
-                        SetAvailable((await Client.GetAsync(Url + "ping", cancel.Token)).IsSuccessStatusCode);
+                        // The ping carries the stored sign-in; "unknown" means the backend has forgotten it.
+                        var token = (string)Device["authToken"];
+                        var response = await Client.GetAsync(Url + "ping" + (token == null ? string.Empty : "?authToken=" + Uri.EscapeDataString(token)), cancel.Token);
+                        if (response.IsSuccessStatusCode && await response.Content.ReadAsStringAsync(cancel.Token) == "unknown")
+                        {
+                            SignedOut();
+                        }
+                        SetAvailable(response.IsSuccessStatusCode);
                     }
                 }
                 catch (Exception)

@@ -1,5 +1,6 @@
 // A plain stand-in for the GameSparks backend (a game's server), written for this project from the
-// game's requests. The HTTP side: "GET ping" answers "ok", "POST rs" answers one request object
+// game's requests. The HTTP side: "GET ping" answers "ok", or "unknown" when the auth token it
+// carries is not a sign-in the backend knows, "POST rs" answers one request object
 // ("@class" e.g. ".LogEventRequest"), "POST messages" hands over the messages queued for the player
 // of the auth token. Everything is kept in memory for the run, behind one lock.
 using System;
@@ -121,7 +122,13 @@ namespace GameSparksServer
                 path = path.StartsWith(_basePath) ? path.Substring(_basePath.Length) : path;
                 if (method == "GET" && path == "ping")
                 {
-                    Write(context, 200, "text/plain", "ok");
+                    string token = context.Request.QueryString["authToken"];
+                    bool known;
+                    lock (_lock)
+                    {
+                        known = token == null || _tokens.ContainsKey(token);
+                    }
+                    Write(context, 200, "text/plain", known ? "ok" : "unknown");
                 }
                 else if (method == "POST" && (path == "rs" || path == "messages"))
                 {
