@@ -439,9 +439,9 @@ public class GameState
             else
             {
                 leveledUp = true;
-                IncreaseRankingLevel();
                 int remainingXp = amount - (requiredXpForNextLevelup - _currentXp);
                 _currentXp = remainingXp;
+                IncreaseRankingLevel();
             }
         }
         else

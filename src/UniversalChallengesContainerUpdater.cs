@@ -167,6 +167,7 @@ public class UniversalChallengesContainerUpdater : MonoBehaviour
         // still returns.
         if(!GS.Authenticated && PopupManager.Instance != null) {
             PopupManager.Instance.DisplayModal(PopupManager.ModalType.NotConnected);
+            PlayGameButton.interactable = true;
             return;
         }
 
@@ -177,6 +178,7 @@ public class UniversalChallengesContainerUpdater : MonoBehaviour
             if(errorScreen != null) {
                 errorScreen.GetComponent<ErrorScreenHandler>().SetupErrorScreen(ScriptLocalization.Maximum_matches_title, ScriptLocalization.Maximum_matches_text);
             }
+            PlayGameButton.interactable = true;
             return;
         }
 
@@ -196,6 +198,7 @@ public class UniversalChallengesContainerUpdater : MonoBehaviour
             if(errorScreen != null) {
                 errorScreen.GetComponent<ErrorScreenHandler>().SetupErrorScreen(ScriptLocalization.Matching, ScriptLocalization.Maximum_issued_text);
             }
+            PlayGameButton.interactable = true;
             return;
         }
 
