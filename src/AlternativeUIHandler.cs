@@ -11,10 +11,10 @@ public class AlternativeUIHandler : MonoBehaviour {
     public GameObject FinishedMatchesGameObject, FriendsGameObject;
 
     /// <summary>
-    /// Listeners are added here and removed in OnDisable, so they are not added again unless Start
-    /// runs again.
+    /// Listeners are added here and removed in OnDisable, so they are added again each time the
+    /// object is enabled again.
     /// </summary>
-    void Start() {
+    void OnEnable() {
 
         FinishedMatchesButton.onClick.AddListener(PunchAndHandleFinishedMatchesTap);
         FinishedMatchesBackButton.onClick.AddListener(PunchAndCloseFinishedMatches);

@@ -255,6 +255,7 @@ public class FriendObject : MonoBehaviour
             if (!response.HasErrors)
             {
                 ChallengeButton.interactable = true;
+                MultiplayerGameManager.NumberOfActiveChallenges++;
                 MultiplayerGameManager.AddNewActiveChallenge(new ChallengeObject(response.Challenge));
                 transform.parent.GetComponent<FriendsContainerUpdater>().UiHandler.CloseFriendsWindow();
                 return;

@@ -110,8 +110,7 @@ public class FriendsContainerUpdater : MonoBehaviour
                     Destroy(loadingScreen);
                 }
 
-                // Only a known errorCode updates the label; an error without that key leaves the
-                // text unchanged.
+                // An error without an errorCode, such as a timeout, shows as an unknown error.
                 if (error.Errors.ContainsKey("errorCode"))
                 {
                     string errorCode = error.Errors.GetString("errorCode");
@@ -134,6 +133,11 @@ public class FriendsContainerUpdater : MonoBehaviour
                             FriendErrorText.text = "Unknown Error";
                             break;
                     }
+                }
+                else
+                {
+                    FriendErrorText.color = Color.red;
+                    FriendErrorText.text = "Unknown Error";
                 }
             });
     }

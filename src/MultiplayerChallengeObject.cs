@@ -161,6 +161,10 @@ public class MultiplayerChallengeObject : MonoBehaviour
                                                                                       modal.GetComponent<ModalScreenHandler>()
                                                                                            .RemoveListeners();
                                                                                       Destroy(modal);
+                                                                                      if (PopupManager.Instance != null)
+                                                                                      {
+                                                                                          PopupManager.Instance.DisplayModal(PopupManager.ModalType.ConnectionTimeout);
+                                                                                      }
                                                                                   });
                                                                       },
                                                                       () =>
@@ -335,6 +339,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                               Destroy(loadingScreeen);
                           }
 
+                          ContextSensitiveButton.interactable = true;
                           string errorCode = response.Errors.GetString("challengeInstanceId");
 
                           if (errorCode != null)
@@ -363,6 +368,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                           Destroy(loadingScreeen);
                       }
 
+                      ContextSensitiveButton.interactable = true;
                       string errorCode = error.Errors.GetString("challengeInstanceId");
 
                       if (errorCode != null)
@@ -426,6 +432,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                               Destroy(loadingScreeen);
                           }
 
+                          ContextSensitiveButton.interactable = true;
                           string errorCode = response.Errors.GetString("challengeInstanceId");
                           
                           switch (errorCode)
@@ -457,6 +464,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                           Destroy(loadingScreeen);
                       }
 
+                      ContextSensitiveButton.interactable = true;
                       string errorCode = error.Errors.GetString("challengeInstanceId");
                           
                       switch (errorCode)
@@ -514,7 +522,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
             return;
         }
 
-        ContextSensitiveButton.interactable = false;
+        RematchButton.interactable = false;
         _loadingScreenGameObject =
             (GameObject) Instantiate(
                                      Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)), GameObject.FindGameObjectWithTag("UIContainer").transform);
@@ -536,6 +544,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                               Destroy(_loadingScreenGameObject);
                           }
 
+                          RematchButton.interactable = true;
                           string errorCode = response.Errors.GetString("challengeInstanceId");
                           
                           switch (errorCode)
@@ -568,6 +577,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                           Destroy(_loadingScreenGameObject);
                       }
 
+                      RematchButton.interactable = true;
                       string errorCode = error.Errors.GetString("challengeInstanceId");
                           
                       switch (errorCode)
@@ -628,6 +638,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                 {
                     popupManager.DisplayModal(PopupManager.ModalType.ChallengeRunning);
                 }
+                RematchButton.interactable = true;
                 
                 if (_loadingScreenGameObject != null)
                 {
@@ -668,6 +679,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                               Destroy(_loadingScreenGameObject);
                           }
 
+                          RematchButton.interactable = true;
                           string errorCode = response.Errors.GetString("challengeInstanceId");
                           
                           switch (errorCode)
@@ -701,6 +713,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                           Destroy(_loadingScreenGameObject);
                       }
 
+                      RematchButton.interactable = true;
                       string errorCode = error.Errors.GetString("challengeInstanceId");
                           
                       switch (errorCode)
@@ -757,6 +770,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                           {
                               Destroy(_loadingScreenGameObject);
                           }
+                          RematchButton.interactable = true;
                           
                           PopupManager popupManager = PopupManager.Instance;
                           if (popupManager != null)
@@ -771,6 +785,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                       {
                           Destroy(_loadingScreenGameObject);
                       }
+                      RematchButton.interactable = true;
                       PopupManager popupManager = PopupManager.Instance;
                       if (popupManager != null)
                       {
@@ -795,6 +810,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                           transform.parent.GetComponent<FinishedChallengesContainerUpdater>()
                                    .UiHandler.CloseFinishedWindow();
                           MultiplayerGameManager.RemoveFinishedChallenge(GameManager.CurrentGamesparksChallenge);
+                          MultiplayerGameManager.NumberOfActiveChallenges++;
                           MultiplayerGameManager.AddNewActiveChallenge(new ChallengeObject(response.Challenge));
                       }
                       else
@@ -957,6 +973,8 @@ public class MultiplayerChallengeObject : MonoBehaviour
                       }
                       else
                       {
+                          AcceptButton.interactable = true;
+                          DeclineButton.interactable = true;
                           string errorCode = response.Errors.GetString("challengeInstanceId");
                           
                           switch (errorCode)
@@ -991,6 +1009,8 @@ public class MultiplayerChallengeObject : MonoBehaviour
                           Destroy(loadingScreeen);
                       }
 
+                      AcceptButton.interactable = true;
+                      DeclineButton.interactable = true;
                       string errorCode = error.Errors.GetString("challengeInstanceId");
                           
                       switch (errorCode)

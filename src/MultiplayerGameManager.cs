@@ -194,6 +194,7 @@ public class MultiplayerGameManager : MonoBehaviour
                 // A challenge is expected in at most one list, so the search stops at the first
                 // match.
                 ActiveChallengeObjects.Remove(challenge);
+                NumberOfActiveChallenges--;
                 ActiveChallengesChanged = true;
                 return;
             }
@@ -309,6 +310,7 @@ public class MultiplayerGameManager : MonoBehaviour
             if (challenge.GetChallengeId().Equals(message.Challenge.ChallengeId))
             {
                 ActiveChallengeObjects.Remove(challenge);
+                NumberOfActiveChallenges--;
                 break;
             }
         }
@@ -516,11 +518,11 @@ public class MultiplayerGameManager : MonoBehaviour
             {
                 foreach (var challenge in response.ChallengeInstances)
                 {
-                    // The counter rises for every listed challenge, including ones already
-                    // tracked, while the list itself skips duplicates.
-                    NumberOfActiveChallenges++;
+                    // The counter rises only for challenges not yet tracked, so it keeps matching
+                    // the list.
                     if (!ChallengeIsInActiveChallenges(challenge.ChallengeId))
                     {
+                        NumberOfActiveChallenges++;
                         ActiveChallengeObjects.Add(new ChallengeObject(challenge));
                     }
                 }

@@ -409,6 +409,7 @@ public class MultiplayerMatchOverviewController : MonoBehaviour
                     {
                         PopupManager.Instance.DisplayModal(PopupManager.ModalType.ChallengeRunning);
                     }
+                    DoActionButton.interactable = true;
 
                     if (_loadingScreenGameObject != null) { Destroy(_loadingScreenGameObject); }
 
@@ -456,6 +457,7 @@ public class MultiplayerMatchOverviewController : MonoBehaviour
                         }
                         break;
                 }
+                DoActionButton.interactable = true;
             }
         }, (error) =>
         {
@@ -479,6 +481,7 @@ public class MultiplayerMatchOverviewController : MonoBehaviour
                     }
                     break;
             }
+            DoActionButton.interactable = true;
         });
     }
 
@@ -508,6 +511,7 @@ public class MultiplayerMatchOverviewController : MonoBehaviour
               else
               {
                   if (_loadingScreenGameObject != null) { Destroy(_loadingScreenGameObject); }
+                  DoActionButton.interactable = true;
 
                   if (PopupManager.Instance != null)
                   {
@@ -517,6 +521,7 @@ public class MultiplayerMatchOverviewController : MonoBehaviour
           }, (error) =>
           {
               if (_loadingScreenGameObject != null) { Destroy(_loadingScreenGameObject); }
+              DoActionButton.interactable = true;
 
               if (PopupManager.Instance != null)
               {
@@ -537,6 +542,7 @@ public class MultiplayerMatchOverviewController : MonoBehaviour
                 {
                     // The new challenge is added to the active list only after the full challenge
                     // data has been fetched, so the list holds a complete object.
+                    MultiplayerGameManager.NumberOfActiveChallenges++;
                     MultiplayerGameManager.AddNewActiveChallenge(new ChallengeObject(response.Challenge));
                     SceneManagement.LoadMultiplayerMenu();
                 }

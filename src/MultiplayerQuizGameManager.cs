@@ -182,6 +182,7 @@ public class MultiplayerQuizGameManager : MonoBehaviour
                         RequestHintButton.interactable = true;
                         _pausedForAd = false;
                         _activeTimerTweener.Play();
+                        _colorTweener.Play();
                         _adType = MultiplayerAds.EndTurnAfterAd;
                         Destroy(modal);
                     });
@@ -192,6 +193,7 @@ public class MultiplayerQuizGameManager : MonoBehaviour
                     RequestHintButton.interactable = true;
                     _pausedForAd = false;
                     _activeTimerTweener.Play();
+                    _colorTweener.Play();
                     _adType = MultiplayerAds.EndTurnAfterAd;
                 }
                 break;
@@ -221,6 +223,7 @@ public class MultiplayerQuizGameManager : MonoBehaviour
                 RemoveTwoWrongAnswers();
                 _pausedForAd = false;
                 _activeTimerTweener.Play();
+                _colorTweener.Play();
                 _adType = MultiplayerAds.EndTurnAfterAd;
                 break;
             case MultiplayerAds.EndTurnAfterAd:
@@ -895,14 +898,16 @@ public class MultiplayerQuizGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Pausing the fill tween keeps the timeout from firing while the ad is open. _pausedForAd
-    /// freezes the text countdown. Both are undone in AfterSuccesfulAd and AfterFailedAd.
+    /// Pausing the fill tween keeps the timeout from firing while the ad is open; the colour tween
+    /// pauses with it. _pausedForAd freezes the text countdown. All are undone in AfterSuccesfulAd
+    /// and AfterFailedAd.
     /// </summary>
     void RequestHint()
     {
         RequestHintButton.interactable = false;
         _pausedForAd = true;
         _activeTimerTweener.Pause();
+        _colorTweener.Pause();
         WaitingForAdGameObject.SetActive(true);
 
         AnalyticsHelper.UserRequestedMultiplayerJokerAd();

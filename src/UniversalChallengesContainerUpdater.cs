@@ -272,6 +272,8 @@ public class UniversalChallengesContainerUpdater : MonoBehaviour
                        GetUpdatedChallengeObject(response.ChallengeInstanceId);
                    } else {
 
+                       // No duel was made, so the count raised for it is taken back.
+                       MultiplayerGameManager.NumberOfActiveChallenges--;
                        if(_loadingScreenGameObject != null)
                            Destroy(_loadingScreenGameObject);
 
@@ -283,6 +285,7 @@ public class UniversalChallengesContainerUpdater : MonoBehaviour
                },
                (error) => {
 
+                   MultiplayerGameManager.NumberOfActiveChallenges--;
                    if(_loadingScreenGameObject != null)
                        Destroy(_loadingScreenGameObject);
                    if(PopupManager.Instance != null) {
@@ -376,6 +379,13 @@ public class UniversalChallengesContainerUpdater : MonoBehaviour
                 Destroy(dialog);
                 SceneManagement.LoadMainMenu();
             }, string.Empty, string.Empty);
+            return;
+        }
+
+        // The duel lists may have been rebuilt during the punch tween and hold no my-turn duel any
+        // more; the button then shows "Find duel" again.
+        if(_myTurnChallengeObject == null) {
+            PlayGameButton.interactable = true;
             return;
         }
 
