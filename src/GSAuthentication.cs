@@ -240,6 +240,7 @@ public class GSAuthentication : MonoBehaviour
 				{
 					// Play Games sign-in has not finished yet, so the Google login is deferred
 					// until CustomEventDelegator reports that it has.
+					CustomEventDelegator.userLoggedInToGooglePlay -= LoginWithGoogleAccount;
 					CustomEventDelegator.userLoggedInToGooglePlay += LoginWithGoogleAccount;
 				}
 			}
@@ -497,6 +498,7 @@ public class GSAuthentication : MonoBehaviour
                         }
                     }
                     AccountId = response.UserId;
+                    Authenticated = true;
 
                     GetLoginBonusInfo(response);
 
@@ -563,6 +565,7 @@ public class GSAuthentication : MonoBehaviour
                     }
 
                     AccountId = response.UserId;
+                    Authenticated = true;
 
                     GetLoginBonusInfo(response);
 
@@ -624,6 +627,7 @@ public class GSAuthentication : MonoBehaviour
                     }
 
                     AccountId = response.UserId;
+                    Authenticated = true;
 
                     GetLoginBonusInfo(response);
 

@@ -49,6 +49,10 @@ public class GamesparksAccountController : MonoBehaviour
 
     private void OnEnable()
     {
+        // The handlers of an earlier enable are removed first, so one tap runs one handler.
+        ContextSensitiveButton.onClick.RemoveAllListeners();
+        NewAccounToggle.onValueChanged.RemoveAllListeners();
+        CancelButton.onClick.RemoveAllListeners();
         // A stored username plus either a stored or a generated password means this device already
         // has an account, so only password fields are offered. Anything else falls through to
         // login/register.
@@ -75,8 +79,6 @@ public class GamesparksAccountController : MonoBehaviour
                 PasswordGameObject.SetActive(true);
                 ConfirmPasswordGameObject.SetActive(true);
                 ContextSensitiveButtonText.text = ScriptLocalization.Set_Password;
-                // Listeners are added on every enable and nothing shown removes them here, so a
-                // second enable on the same object would add a second handler.
                 ContextSensitiveButton.onClick.AddListener(PunchAndSetPassword);
                 _validationType = ValidationType.SetPassword;
             }

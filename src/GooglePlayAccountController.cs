@@ -70,7 +70,9 @@ public class GooglePlayAccountController : MonoBehaviour {
 
     private void PunchAndSync() {
         QuizAudioPlayer.Instance.PlaySecondaryButtonSound();
-        // Sync starts only when the 0.4 s punch finishes; the button stays tappable until then.
+        // Sync starts only when the 0.4 s punch finishes; the button is disabled at once, so a
+        // second tap cannot start a second sync.
+        SyncWithGoogleButton.interactable = false;
         SyncWithGoogleButton.transform.DOPunchScale(new Vector3(-0.1f, -0.1f, -0.1f), 0.4f, 7)
                .SetEase(Ease.OutBack).SetLoops(0)
                .onComplete = () => {
@@ -289,6 +291,7 @@ public class GooglePlayAccountController : MonoBehaviour {
 
     private void PunchAndDesync() {
         QuizAudioPlayer.Instance.PlaySecondaryButtonSound();
+        DesyncGoogleAccountButton.interactable = false;
         DesyncGoogleAccountButton.transform.DOPunchScale(new Vector3(-0.1f, -0.1f, -0.1f), 0.4f, 7)
                .SetEase(Ease.OutBack).SetLoops(0)
                .onComplete = () => {
@@ -341,9 +344,9 @@ public class GooglePlayAccountController : MonoBehaviour {
                     ZPlayerPrefs.Save();
                 }
                 else {
-                    // NOT_CONNECTED means the backend already has no link, so local state is
-                    // cleared to match, but PreventGoogleAutoSync is left unset. Any other error
-                    // keeps the account linked.
+                    // NOT_CONNECTED means the backend already has no link, so local state and the
+                    // panel are cleared to match, but PreventGoogleAutoSync is left unset. Any other
+                    // error keeps the account linked and shows it so.
                     switch (response.Errors.GetString("systemId")) {
                         case "NOT_CONNECTED":
                             if (PopupManager.Instance != null) {
@@ -354,12 +357,14 @@ public class GooglePlayAccountController : MonoBehaviour {
                             PlayerPrefsManager.SetString(PlayerPrefsManager.PlayerPrefsKey.GoogleAccountName, string.Empty);
                             ZPlayerPrefs.Save();
                             _synced = false;
+                            GoogleNotSynced();
                             break;
                         default:
                             if (PopupManager.Instance != null) {
                                 PopupManager.Instance.DisplayModal(PopupManager.ModalType.NotConnected);
                             }
 
+                            SetAsSynced();
                             DesyncGoogleAccountButton.interactable = true;
                             break;
                     }
@@ -384,12 +389,14 @@ public class GooglePlayAccountController : MonoBehaviour {
                         PlayerPrefsManager.SetString(PlayerPrefsManager.PlayerPrefsKey.GoogleAccountName, string.Empty);
                         ZPlayerPrefs.Save();
                         _synced = false;
+                        GoogleNotSynced();
                         break;
                     default:
                         if (PopupManager.Instance != null) {
                             PopupManager.Instance.DisplayModal(PopupManager.ModalType.NotConnected);
                         }
 
+                        SetAsSynced();
                         DesyncGoogleAccountButton.interactable = true;
                         break;
                 }

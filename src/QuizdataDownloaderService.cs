@@ -34,6 +34,8 @@ public class QuizdataDownloaderService : MonoBehaviour {
     /// flags are set.
     /// </summary>
     public void UpdateQuizData() {
+        _championdataUpdated = false;
+        _itemdataUpdated = false;
         DownloadChampionData();
         DownloadItemData();
     }
@@ -43,6 +45,7 @@ public class QuizdataDownloaderService : MonoBehaviour {
         // counts as updated.
         if (GameManager.RunningGoodCountryData) {
             _championdataUpdated = true;
+            FinishDownloadProcess();
             return;
         }
 
@@ -77,6 +80,7 @@ public class QuizdataDownloaderService : MonoBehaviour {
     private void DownloadItemData() {
         if (GameManager.RunningGoodItemData) {
             _itemdataUpdated = true;
+            FinishDownloadProcess();
             return;
         }
 
@@ -106,8 +110,8 @@ public class QuizdataDownloaderService : MonoBehaviour {
     }
 
     /// <summary>
-    /// Called by each download on success; only the second one to finish saves preferences and
-    /// fires the updated event.
+    /// Called by each part on success or when it is skipped; only the second one to finish saves
+    /// preferences and fires the updated event.
     /// </summary>
     private void FinishDownloadProcess() {
 

@@ -18,7 +18,7 @@ public static class SaveLoadManager
         if (File.Exists(Application.persistentDataPath + "/gameState.dat"))
         {
             var bf = new BinaryFormatter();
-            var file = new FileStream(Application.persistentDataPath + "/gameState.dat", FileMode.Open);
+            using var file = new FileStream(Application.persistentDataPath + "/gameState.dat", FileMode.Open);
             GameState data = bf.Deserialize(file) as GameState;
             file.Close();
             return data;

@@ -180,6 +180,8 @@ public class SelectUsernamePanel : MonoBehaviour
     /// </summary>
     private void OnCredentialsChanged(ResponseType responseType)
     {
+        // Each request subscribes anew, so each response is handled once.
+        CustomEventDelegator.onChangeCredentials -= OnCredentialsChanged;
         if (_loadingGameObject != null)
         {
             Destroy(_loadingGameObject);

@@ -95,12 +95,11 @@ public class TwitchAccountController : MonoBehaviour
         {
             if (loadingScreen != null)
                 Destroy(loadingScreen);
-            // The UI is marked synced before HasErrors is checked, so a response with errors still
-            // shows the account as linked while no prefs are saved.
+            // The UI is marked synced only for a response without errors, when the prefs are saved.
             EnterTwitchDetailsGameObject.SetActive(false);
-            TwitchAlreadySynced();
             if (!response.HasErrors)
             {
+                TwitchAlreadySynced();
                 // The flag is a nullable bool; a missing value is treated as false and the locally
                 // chosen username is kept.
                 var pwset = response.ScriptData.GetBoolean("pwset");
@@ -230,6 +229,7 @@ public class TwitchAccountController : MonoBehaviour
                         PlayerPrefsManager.SetInt(PlayerPrefsManager.PlayerPrefsKey.TwitchSynced, 0);
                         ZPlayerPrefs.Save();
                         _synced = false;
+                        TwitchNotSynced();
                         break;
                     // Any other failure keeps the account marked linked and enables the button
                     // again for a retry.
@@ -239,6 +239,7 @@ public class TwitchAccountController : MonoBehaviour
                             PopupManager.Instance.DisplayModal(PopupManager.ModalType.NotConnected);
                         }
 
+                        SetAsSynced();
                         DesyncTwitchAccountButton.interactable = true;
                         break;
                 }
@@ -258,6 +259,7 @@ public class TwitchAccountController : MonoBehaviour
                     PlayerPrefsManager.SetInt(PlayerPrefsManager.PlayerPrefsKey.TwitchSynced, 0);
                     ZPlayerPrefs.Save();
                     _synced = false;
+                    TwitchNotSynced();
                     break;
                 default:
                     if (PopupManager.Instance != null)
@@ -265,6 +267,7 @@ public class TwitchAccountController : MonoBehaviour
                         PopupManager.Instance.DisplayModal(PopupManager.ModalType.NotConnected);
                     }
 
+                    SetAsSynced();
                     DesyncTwitchAccountButton.interactable = true;
                     break;
                 }

@@ -148,8 +148,10 @@ public class AccountTests
         {
             device.Run("wait 2");
             Assert.Contains("[button] ContextSensitiveButton \"" + ScriptLocalization.Change_Password + "\" (disabled)", Open(device, "GamesparksAccountButton"));
+            device.Run("click GamesparksCancelButton", "wait 1", "click GamesparksAccountButton", "wait 0.1");
             var wrong = device.Run("type OldPasswordInputField secret2", "type PasswordInputField newpass", "type ConfirmPasswordInputField newpass", "wait 0.1",
                 "click ContextSensitiveButton", "wait 1", "show");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(wrong, "ModalTitle"));
             Assert.Contains(Modal(ScriptLocalization.Wrong_old_pass_title), wrong);
             device.Run("click YesButton", "type OldPasswordInputField secret1", "wait 0.1", "click ContextSensitiveButton", "wait 1");
             Assert.DoesNotContain("GamesparksAccountButton", device.Run("show"));
@@ -176,7 +178,8 @@ public class AccountTests
             Assert.Contains("GoogleAccountSynced: \"" + NotSynced + "\"", open);
             Assert.Contains("[button] DesyncGoogleAccountButton \"Desync\" (disabled)", open);
 
-            var synced = device.Run("click SyncWithGoogleButton", "wait 1", "show");
+            var synced = device.Run("click SyncWithGoogleButton", "click SyncWithGoogleButton", "wait 1", "show");
+            Assert.DoesNotContain("LoadingText", synced);
             Assert.Contains("GoogleAccountSynced: \"" + Synced + "\"", synced);
             Assert.Contains("GoogleAccountName: \"" + PlayGamesPlatform.LocalUserName + "\"", synced);
             Assert.Contains("[button] SyncWithGoogleButton \"Sync\" (disabled)", synced);
@@ -191,6 +194,8 @@ public class AccountTests
         {
             Assert.DoesNotContain("ConnectingText", device.Run("wait 2", "show"));
             Assert.Equal(userId, Device(data, "userId"));
+            Play.Request(backend, new JsonObject { ["@class"] = ".CreateChallengeRequest", ["authToken"] = Play.OtherPlayer(backend, "Zed"), ["accessType"] = "PRIVATE", ["challengeShortCode"] = "duel", ["maxPlayers"] = 2, ["minPlayers"] = 2, ["usersToChallenge"] = new JsonArray(userId) });
+            Assert.Contains("[image] Star1", device.Run("wait 2", "show"));
             Assert.Contains("GoogleAccountSynced: \"" + Synced + "\"", Open(device, "GoogleAccountButton"));
             var desynced = device.Run("click DesyncGoogleAccountButton", "wait 1", "show");
             Assert.Contains("GoogleAccountSynced: \"" + NotSynced + "\"", desynced);
