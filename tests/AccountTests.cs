@@ -194,7 +194,7 @@ public class AccountTests
         {
             Assert.DoesNotContain("ConnectingText", device.Run("wait 2", "show"));
             Assert.Equal(userId, Device(data, "userId"));
-            Play.Request(backend, new JsonObject { ["@class"] = ".CreateChallengeRequest", ["authToken"] = Play.OtherPlayer(backend, "Zed"), ["accessType"] = "PRIVATE", ["challengeShortCode"] = "duel", ["maxPlayers"] = 2, ["minPlayers"] = 2, ["usersToChallenge"] = new JsonArray(userId) });
+            Play.Invite(backend, Play.OtherPlayer(backend, "Zed"), userId);
             Assert.Contains("[image] Star1", device.Run("wait 2", "show"));
             Assert.Contains("GoogleAccountSynced: \"" + Synced + "\"", Open(device, "GoogleAccountButton"));
             var desynced = device.Run("click DesyncGoogleAccountButton", "wait 1", "show");

@@ -180,6 +180,12 @@ public static class Play
         return token;
     }
 
+    /// <summary>The player of the token invites the player of that id to a private duel.</summary>
+    public static JsonObject Invite(OnlineBackend backend, string token, string userId)
+    {
+        return Request(backend, new JsonObject { ["@class"] = ".CreateChallengeRequest", ["authToken"] = token, ["accessType"] = "PRIVATE", ["challengeShortCode"] = "duel", ["maxPlayers"] = 2, ["minPlayers"] = 2, ["usersToChallenge"] = new JsonArray(userId) });
+    }
+
     /// <summary>A device that signs in with the username and password of another one at its next start.</summary>
     public static void SignInAs(string data, string username, string password)
     {
