@@ -230,10 +230,10 @@ public class MultiplayerGameManager : MonoBehaviour
 
         HandledMessages.Add(message.MessageId);
         
-        int partTwoSceneBuildIndex = SceneManager.GetActiveScene().buildIndex;
+        int activeSceneBuildIndex = SceneManager.GetActiveScene().buildIndex;
 		// Only these scene build indices mark it as the local player's turn; in any other scene
 		// the flag is left as it was.
-		switch (partTwoSceneBuildIndex)
+		switch (activeSceneBuildIndex)
         {
             case 0:
                 IsMyMpTurn = true;
@@ -342,8 +342,8 @@ public class MultiplayerGameManager : MonoBehaviour
         // Written back to the saved state so invitations survive a restart.
         GameManager.CurrentGameState.SetPendingChallengeObjects(PendingChallengeObjects);
         
-        int partTwoSceneBuildIndex = SceneManager.GetActiveScene().buildIndex;
-        switch (partTwoSceneBuildIndex)
+        int activeSceneBuildIndex = SceneManager.GetActiveScene().buildIndex;
+        switch (activeSceneBuildIndex)
         {
             case 0:
                 GameManager.CurrentGameState.NewMultiplayerGamesPending = true;
@@ -572,11 +572,11 @@ public class MultiplayerGameManager : MonoBehaviour
         }
     }
 
-    public static void RemoveFinishedChallengeById(string ChallengeId)
+    public static void RemoveFinishedChallengeById(string challengeId)
     {
         foreach (var obj in FinishedChallengeObjects)
         {
-            if (obj.ChallengeId.Equals(ChallengeId))
+            if (obj.ChallengeId.Equals(challengeId))
             {
                 FinishedChallengeObjects.Remove(obj);
                 GameManager.CurrentGameState.SetFinishedChallengeObjects(FinishedChallengeObjects);
