@@ -126,7 +126,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
                                                                       ScriptLocalization.Cancel_challenge_text,
                                                                       () =>
                                                                       {
-                                                                          GameObject loadingScreeen =
+                                                                          GameObject loadingScreen =
                                                                               (GameObject) Instantiate(
                                                                                   Resources.Load(
                                                                                       "Prefabs/LoadingPrefab",
@@ -140,9 +140,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                                                                               .SetMaxResponseTimeInMillis(6000).Send(
                                                                                   (success) =>
                                                                                   {
-                                                                                      if (loadingScreeen != null)
+                                                                                      if (loadingScreen != null)
                                                                                       {
-                                                                                          Destroy(loadingScreeen);
+                                                                                          Destroy(loadingScreen);
                                                                                       }
 
                                                                                       MultiplayerGameManager
@@ -154,9 +154,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                                                                                   },
                                                                                   (error) =>
                                                                                   {
-                                                                                      if (loadingScreeen != null)
+                                                                                      if (loadingScreen != null)
                                                                                       {
-                                                                                          Destroy(loadingScreeen);
+                                                                                          Destroy(loadingScreen);
                                                                                       }
                                                                                       modal.GetComponent<ModalScreenHandler>()
                                                                                            .RemoveListeners();
@@ -314,7 +314,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
         }
 
         ContextSensitiveButton.interactable = false;
-        GameObject loadingScreeen =
+        GameObject loadingScreen =
             (GameObject) Instantiate(
                                      Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)), GameObject.FindGameObjectWithTag("UIContainer").transform);
 
@@ -324,9 +324,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                   {
                       if (!response.HasErrors)
                       {
-                          if (loadingScreeen != null)
+                          if (loadingScreen != null)
                           {
-                              Destroy(loadingScreeen);
+                              Destroy(loadingScreen);
                           }
                           GameManager.CurrentGamesparksChallenge = new ChallengeObject(response.Challenge);
                           GameManager.CurrentMultiplayerMatch = _matchData;
@@ -334,9 +334,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                       }
                       else
                       {
-                          if (loadingScreeen != null)
+                          if (loadingScreen != null)
                           {
-                              Destroy(loadingScreeen);
+                              Destroy(loadingScreen);
                           }
 
                           ContextSensitiveButton.interactable = true;
@@ -363,9 +363,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                   },
                   (GetChallengeResponse error) =>
                   {
-                      if (loadingScreeen != null)
+                      if (loadingScreen != null)
                       {
-                          Destroy(loadingScreeen);
+                          Destroy(loadingScreen);
                       }
 
                       ContextSensitiveButton.interactable = true;
@@ -407,7 +407,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
         }
 
         ContextSensitiveButton.interactable = false;
-        GameObject loadingScreeen =
+        GameObject loadingScreen =
             (GameObject) Instantiate(
                                      Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)), GameObject.FindGameObjectWithTag("UIContainer").transform);
 
@@ -417,9 +417,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                   {
                       if (!response.HasErrors)
                       {
-                          if (loadingScreeen != null)
+                          if (loadingScreen != null)
                           {
-                              Destroy(loadingScreeen);
+                              Destroy(loadingScreen);
                           }
                           GameManager.CurrentGamesparksChallenge = new ChallengeObject(response.Challenge);
                           GameManager.CurrentMultiplayerMatch = _matchData;
@@ -427,9 +427,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                       }
                       else
                       {
-                          if (loadingScreeen != null)
+                          if (loadingScreen != null)
                           {
-                              Destroy(loadingScreeen);
+                              Destroy(loadingScreen);
                           }
 
                           ContextSensitiveButton.interactable = true;
@@ -459,9 +459,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                   },
                   (GetChallengeResponse error) =>
                   {
-                      if (loadingScreeen != null)
+                      if (loadingScreen != null)
                       {
-                          Destroy(loadingScreeen);
+                          Destroy(loadingScreen);
                       }
 
                       ContextSensitiveButton.interactable = true;
@@ -893,7 +893,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
         }
 
         DeactivateButtons();
-        GameObject loadingScreeen =
+        GameObject loadingScreen =
             (GameObject) Instantiate(
                                      Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)), GameObject.FindGameObjectWithTag("UIContainer").transform);
 
@@ -901,9 +901,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
             .SetChallengeInstanceId(_pendingObject.ChallengeId)
             .Send((DeclineChallengeResponse response) =>
                   {
-                      if (loadingScreeen != null)
+                      if (loadingScreen != null)
                       {
-                          Destroy(loadingScreeen);
+                          Destroy(loadingScreen);
                       }
                       
                       MultiplayerGameManager.RemovePendingChallenge(_pendingObject);
@@ -912,9 +912,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                   },
                   (DeclineChallengeResponse error) =>
                   {
-                      if (loadingScreeen != null)
+                      if (loadingScreen != null)
                       {
-                          Destroy(loadingScreeen);
+                          Destroy(loadingScreen);
                       }
                       MultiplayerGameManager.RemovePendingChallenge(_pendingObject);
                       Destroy(this.gameObject);
@@ -953,7 +953,7 @@ public class MultiplayerChallengeObject : MonoBehaviour
         }
 
         DeactivateButtons();
-        GameObject loadingScreeen =
+        GameObject loadingScreen =
             (GameObject) Instantiate(
                                      Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)), GameObject.FindGameObjectWithTag("UIContainer").transform);
 
@@ -961,9 +961,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
             .SetChallengeInstanceId(_pendingObject.ChallengeId)
             .Send((response) =>
                   {
-                      if (loadingScreeen != null)
+                      if (loadingScreen != null)
                       {
-                          Destroy(loadingScreeen);
+                          Destroy(loadingScreen);
                       }
 
                       if (!response.HasErrors)
@@ -1004,9 +1004,9 @@ public class MultiplayerChallengeObject : MonoBehaviour
                   },
                   (error) =>
                   {
-                      if (loadingScreeen != null)
+                      if (loadingScreen != null)
                       {
-                          Destroy(loadingScreeen);
+                          Destroy(loadingScreen);
                       }
 
                       AcceptButton.interactable = true;

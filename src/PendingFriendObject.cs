@@ -46,7 +46,7 @@ public class PendingFriendObject : MonoBehaviour
 
     private void AcceptFriendRequest()
     {
-        GameObject loadingScreeen = Instantiate(
+        GameObject loadingScreen = Instantiate(
                 Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)),
                 GameObject.FindGameObjectWithTag("UIContainer").transform) as
             GameObject;
@@ -58,9 +58,9 @@ public class PendingFriendObject : MonoBehaviour
             .Send(
                 (success) =>
                 {
-                    if (loadingScreeen != null)
+                    if (loadingScreen != null)
                     {
-                        Destroy(loadingScreeen);
+                        Destroy(loadingScreen);
                     }
 
                     // An invalid request id means the request no longer exists, so the row is
@@ -80,9 +80,9 @@ public class PendingFriendObject : MonoBehaviour
                 },
                 (error) =>
                 {
-                    if (loadingScreeen != null)
+                    if (loadingScreen != null)
                     {
-                        Destroy(loadingScreeen);
+                        Destroy(loadingScreen);
                     }
 
                     PopupManager.Instance.DisplayModal(PopupManager.ModalType.ConnectionTimeout);
@@ -91,7 +91,7 @@ public class PendingFriendObject : MonoBehaviour
 
     private void DeclineFriendRequest()
     {
-        GameObject loadingScreeen = Instantiate(
+        GameObject loadingScreen = Instantiate(
                 Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)),
                 GameObject.FindGameObjectWithTag("UIContainer").transform) as
             GameObject;
@@ -102,9 +102,9 @@ public class PendingFriendObject : MonoBehaviour
             .SetMaxResponseTimeInMillis(10000)
             .Send((success) =>
             {
-                if (loadingScreeen != null)
+                if (loadingScreen != null)
                 {
-                    Destroy(loadingScreeen);
+                    Destroy(loadingScreen);
                 }
 
                 if (success.ScriptData != null
@@ -119,9 +119,9 @@ public class PendingFriendObject : MonoBehaviour
                 Destroy(gameObject);
             }, (error) =>
             {
-                if (loadingScreeen != null)
+                if (loadingScreen != null)
                 {
-                    Destroy(loadingScreeen);
+                    Destroy(loadingScreen);
                 }
 
                 PopupManager.Instance.DisplayModal(PopupManager.ModalType.ConnectionTimeout);
