@@ -34,7 +34,7 @@ public class MultiplayerQuizGameManager : MonoBehaviour
     private MultiplayerAds _adType;
 
     private bool _pausedForAd;
-    private bool _lazyMsgSent;
+    private bool _answerSelected;
 
     private int _nth_question;
     
@@ -295,17 +295,17 @@ public class MultiplayerQuizGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Handles a tap on answer button 0–3. _lazyMsgSent makes only the first tap of a question
+    /// Handles a tap on answer button 0–3. _answerSelected makes only the first tap of a question
     /// count, so a double tap cannot record two answers or start two AdvanceGame countdowns.
     /// StartSecondRound clears the flag for the next question.
     /// </summary>
     void HandleUserSelection(int choice)
     {
-        if (_lazyMsgSent)
+        if (_answerSelected)
         {
             return;
         }
-        _lazyMsgSent = true;
+        _answerSelected = true;
 
         QuizAudioPlayer.Instance.PlayMenuButtonSound();
         DeactivateButtons();
@@ -473,7 +473,7 @@ public class MultiplayerQuizGameManager : MonoBehaviour
     /// </summary>
     void StartSecondRound()
     {
-        _lazyMsgSent = false;
+        _answerSelected = false;
         ResetTweeners();
         ResetTimer();
 
@@ -721,8 +721,8 @@ public class MultiplayerQuizGameManager : MonoBehaviour
     {
 
         string wrongCountry1Name = _currentQuizRound.WrongCountries[0].ProvincialFlags[0].Name;
-        string wrongCOuntry2Name = _currentQuizRound.WrongCountries[1].ProvincialFlags[0].Name;
-        string wrongCOuntry3Name = _currentQuizRound.WrongCountries[2].ProvincialFlags[0].Name;
+        string wrongCountry2Name = _currentQuizRound.WrongCountries[1].ProvincialFlags[0].Name;
+        string wrongCountry3Name = _currentQuizRound.WrongCountries[2].ProvincialFlags[0].Name;
 
         int correctAnswerButton = GameManager.RandomGenerator.Next(4);
 
@@ -732,29 +732,29 @@ public class MultiplayerQuizGameManager : MonoBehaviour
                 _correctChoice = 0;
                 ChoiceButtons[0].GetComponentInChildren<TextMeshProUGUI>().text = _currentQuizRound.ActiveFlag.Name;
                 ChoiceButtons[1].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry1Name;
-                ChoiceButtons[2].GetComponentInChildren<TextMeshProUGUI>().text = wrongCOuntry2Name;
-                ChoiceButtons[3].GetComponentInChildren<TextMeshProUGUI>().text = wrongCOuntry3Name;
+                ChoiceButtons[2].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry2Name;
+                ChoiceButtons[3].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry3Name;
                 break;
             case 1:
                 _correctChoice = 1;
                 ChoiceButtons[1].GetComponentInChildren<TextMeshProUGUI>().text = _currentQuizRound.ActiveFlag.Name;
                 ChoiceButtons[0].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry1Name;
-                ChoiceButtons[2].GetComponentInChildren<TextMeshProUGUI>().text = wrongCOuntry2Name;
-                ChoiceButtons[3].GetComponentInChildren<TextMeshProUGUI>().text = wrongCOuntry3Name;
+                ChoiceButtons[2].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry2Name;
+                ChoiceButtons[3].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry3Name;
                 break;
             case 2:
                 _correctChoice = 2;
                 ChoiceButtons[2].GetComponentInChildren<TextMeshProUGUI>().text = _currentQuizRound.ActiveFlag.Name;
                 ChoiceButtons[0].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry1Name;
-                ChoiceButtons[1].GetComponentInChildren<TextMeshProUGUI>().text = wrongCOuntry2Name;
-                ChoiceButtons[3].GetComponentInChildren<TextMeshProUGUI>().text = wrongCOuntry3Name;
+                ChoiceButtons[1].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry2Name;
+                ChoiceButtons[3].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry3Name;
                 break;
             case 3:
                 _correctChoice = 3;
                 ChoiceButtons[3].GetComponentInChildren<TextMeshProUGUI>().text = _currentQuizRound.ActiveFlag.Name;
                 ChoiceButtons[0].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry1Name;
-                ChoiceButtons[1].GetComponentInChildren<TextMeshProUGUI>().text = wrongCOuntry2Name;
-                ChoiceButtons[2].GetComponentInChildren<TextMeshProUGUI>().text = wrongCOuntry3Name;
+                ChoiceButtons[1].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry2Name;
+                ChoiceButtons[2].GetComponentInChildren<TextMeshProUGUI>().text = wrongCountry3Name;
                 break;
             default:
                 break;
