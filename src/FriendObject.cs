@@ -131,7 +131,7 @@ public class FriendObject : MonoBehaviour
 
                 // An INVALID challenge id means the pending entry is stale, so it is removed
                 // locally; any other error is reported as a timeout and keeps the entry.
-                switch ((string)response.Errors.GetString("challengeInstanceId"))
+                switch (response.Errors.GetString("challengeInstanceId"))
                 {
                     case "INVALID":
                         if (PopupManager.Instance != null)
@@ -159,7 +159,7 @@ public class FriendObject : MonoBehaviour
                 }
 
                 // Same handling as the HasErrors branch above, for the error callback.
-                switch ((string)error.Errors.GetString("challengeInstanceId"))
+                switch (error.Errors.GetString("challengeInstanceId"))
                 {
                     case "INVALID":
                         if (PopupManager.Instance != null)
@@ -261,7 +261,7 @@ public class FriendObject : MonoBehaviour
                 return;
             }
 
-            string errorReason = (string)response.Errors.GetString("challengeInstanceId");
+            string errorReason = response.Errors.GetString("challengeInstanceId");
             // Re-enabled before the switch so both error branches leave the button usable.
             ChallengeButton.interactable = true;
             switch (errorReason)
@@ -289,7 +289,7 @@ public class FriendObject : MonoBehaviour
                 Destroy(_loadingScreenGameObject);
             }
 
-            string errorReason = (string)error.Errors.GetString("challengeInstanceId");
+            string errorReason = error.Errors.GetString("challengeInstanceId");
             ChallengeButton.interactable = true;
             switch (errorReason)
             {
