@@ -41,11 +41,11 @@ public class FriendObject : MonoBehaviour
         // request is made.
         if (MultiplayerGameManager.NumberOfActiveChallenges >= 9)
         {
-            GameObject rpPopup = Instantiate(Resources.Load("Prefabs/ErrorPrefab", typeof(GameObject)),
+            GameObject errorPopup = Instantiate(Resources.Load("Prefabs/ErrorPrefab", typeof(GameObject)),
                 GameObject.FindGameObjectWithTag("UIContainer").transform) as GameObject;
-            if (rpPopup != null)
+            if (errorPopup != null)
             {
-                rpPopup.GetComponent<ErrorScreenHandler>().SetupErrorScreen(ScriptLocalization.Maximum_matches_title,
+                errorPopup.GetComponent<ErrorScreenHandler>().SetupErrorScreen(ScriptLocalization.Maximum_matches_title,
                     ScriptLocalization.Maximum_matches_text);
             }
             ChallengeButton.interactable = true;
