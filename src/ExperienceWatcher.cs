@@ -24,9 +24,9 @@ public class ExperienceWatcher : MonoBehaviour {
 	        {
 	            _showingExperience = true;
 
-	            int gamesPlayed = GameManager.CurrentGameState.PendingMultiplayerWins;
+	            int matchesWon = GameManager.CurrentGameState.PendingMultiplayerWins;
 	            // For example, 3 pending wins times 8 gives 24 XP.
-	            int experienceGain = gamesPlayed*XpPerMatch;
+	            int experienceGain = matchesWon*XpPerMatch;
 
 	            // The rank and XP are captured before and after the increase so the screen can
 	            // animate from the old values to the new ones.
@@ -46,7 +46,7 @@ public class ExperienceWatcher : MonoBehaviour {
 	            MultiplayerGameManager.ExperiencePending = false;
 
 	            expScreen.GetComponent<ExperienceScreenHandler>()
-	                .SetupExperienceWindow(previousRankLevel, newRankingLevel, previousXp, newXp, experienceGain, gamesPlayed);
+	                .SetupExperienceWindow(previousRankLevel, newRankingLevel, previousXp, newXp, experienceGain, matchesWon);
 
 	            // CancelWith stops the timer if this object is destroyed. In that case OnDisable
 	            // clears the flag instead.
