@@ -23,7 +23,7 @@ public class ExperienceScreenHandler : MonoBehaviour
     
     public void SetupExperienceWindow(int startLevel, int targetLevel, int startXp, int targetXp, int xpEarned, int matchesWon )
     {
-        Tween _tween;
+        Tween tween;
         if (matchesWon > 1 )
         {
             DescriptionText.text = ScriptLocalization.You_have_earned_xp_multi.Replace("XXX", xpEarned.ToString()).Replace("YYY", matchesWon.ToString());
@@ -36,13 +36,13 @@ public class ExperienceScreenHandler : MonoBehaviour
         
         bool leveledUp = (targetLevel > startLevel);
 
-        int nextLevelupCandyCost = GameManager.CurrentGameState.GetLevelupCost(startLevel+1);
+        int initialLevelupCost = GameManager.CurrentGameState.GetLevelupCost(startLevel+1);
 
         int nextLevelThreshold = GameManager.CurrentGameState.GetLevelupCost();
 
         // Fraction of the next level's cost already held, e.g. cost 200, startXp 50 gives 1 -
         // 150/200 = 0.25.
-        float startFillAmount =  1 - (float)( nextLevelupCandyCost - startXp )/(float)( nextLevelupCandyCost);
+        float startFillAmount =  1 - (float)( initialLevelupCost - startXp )/(float)( initialLevelupCost);
         
         // Uses the current level's cost, so after a level-up this fills relative to the new level,
         // e.g. threshold 300, targetXp 75 gives 0.25.
@@ -53,9 +53,9 @@ public class ExperienceScreenHandler : MonoBehaviour
         
         Container.SetActive(true);
         // From() places the screen at x -3000 and slides it back to where it was placed.
-        _tween = transform.DOMove( new Vector3(-3000, 0), 0.5f ).From().SetLoops(0).SetEase(Ease.OutQuad);
+        tween = transform.DOMove( new Vector3(-3000, 0), 0.5f ).From().SetLoops(0).SetEase(Ease.OutQuad);
         
-        _tween.onComplete = () =>
+        tween.onComplete = () =>
         {
             // CancelWith stops the coroutine if this object is destroyed before it runs.
             Timing.RunCoroutine(ShowExperienceGain(leveledUp, targetFillAmount).CancelWith(gameObject));
