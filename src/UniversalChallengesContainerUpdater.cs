@@ -255,7 +255,7 @@ public class UniversalChallengesContainerUpdater : MonoBehaviour
 
     private void CreateNewChallenge() {
         // The end and expiry times are both set to seven days from now in UTC.
-        var fiveDaysToFinish = System.DateTime.UtcNow.AddDays(7);
+        var endTime = System.DateTime.UtcNow.AddDays(7);
 
         // A two-player-only duel that starts by itself once a second player joins.
         new CreateChallengeRequest().SetAccessType("PUBLIC")
@@ -263,8 +263,8 @@ public class UniversalChallengesContainerUpdater : MonoBehaviour
             .SetChallengeShortCode("duel")
             .SetMaxPlayers(2)
             .SetMinPlayers(2)
-            .SetEndTime(fiveDaysToFinish)
-            .SetExpiryTime(fiveDaysToFinish).Send(
+            .SetEndTime(endTime)
+            .SetExpiryTime(endTime).Send(
                (response) => {
                    if(!response.HasErrors) {
                        // On success the full challenge is fetched before anything is added, and
