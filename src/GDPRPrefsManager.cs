@@ -48,13 +48,13 @@ public static class GdprPrefsManager
     public static void SaveGrantedConsent(GdprPrefsKey consentKey)
     {
         // Every change uploads the full set of consents, not just the changed one.
-        ZPlayerPrefs.SetInt(consentKey.ToString(), 1);
+        ZPlayerPrefs.SetInt(consentKey.ToString(), GrantedConsentInt);
         UploadConsentJsonData();
     }
 
     public static void SaveDeclinedConsent(GdprPrefsKey consentKey)
     {
-        ZPlayerPrefs.SetInt(consentKey.ToString(), 2);
+        ZPlayerPrefs.SetInt(consentKey.ToString(), DeclinedConsentInt);
         UploadConsentJsonData();
     }
 
@@ -67,7 +67,7 @@ public static class GdprPrefsManager
         }
 
         var isGrantedInt = ZPlayerPrefs.GetInt(consentKey.ToString());
-        return isGrantedInt == 1;
+        return isGrantedInt == GrantedConsentInt;
     }
 
     public static bool IsConsentUnanswered(GdprPrefsKey consentKey)
@@ -78,7 +78,7 @@ public static class GdprPrefsManager
         }
 
         var isGrantedInt = ZPlayerPrefs.GetInt(consentKey.ToString());
-        return isGrantedInt == 0;
+        return isGrantedInt == UnansweredConsent;
     }
 
     private static void UploadConsentJsonData()
@@ -90,7 +90,7 @@ public static class GdprPrefsManager
         // reported as "granted".
         foreach (var consentType in Enum.GetValues(typeof(GdprPrefsKey)))
         {
-            var prefsInt = 0;
+            var prefsInt = UnansweredConsent;
             if (ZPlayerPrefs.HasKey(consentType.ToString()))
             {
                 prefsInt = ZPlayerPrefs.GetInt(consentType.ToString());
