@@ -77,8 +77,8 @@ public static class GdprPrefsManager
             return true;
         }
 
-        var isGrantedInt = ZPlayerPrefs.GetInt(consentKey.ToString());
-        return isGrantedInt == UnansweredConsent;
+        var consentInt = ZPlayerPrefs.GetInt(consentKey.ToString());
+        return consentInt == UnansweredConsent;
     }
 
     private static void UploadConsentJsonData()
