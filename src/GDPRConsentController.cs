@@ -29,14 +29,14 @@ public class GdprConsentController : MonoBehaviour
     /// False until SetUpConsentPopup runs, so the confirm button stays as set in the scene until
     /// then.
     /// </summary>
-    private bool _awatingConsent;
+    private bool _awaitingConsent;
 
     private ConsentTypes _currentConsentType;
 
     // Update is called once per frame
     private void Update()
     {
-        if (_awatingConsent)
+        if (_awaitingConsent)
         {
             // Consent can be confirmed only while the accept toggle is on.
             ConfirmConsent.interactable = AcceptToggle.isOn;
@@ -68,7 +68,7 @@ public class GdprConsentController : MonoBehaviour
         DenyContainer.SetActive(false);
         gameObject.SetActive(true);
         MainContainer.SetActive(true);
-        _awatingConsent = true;
+        _awaitingConsent = true;
     }
 
     /// <summary>
