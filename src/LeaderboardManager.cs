@@ -39,7 +39,7 @@ public class LeaderboardManager : MonoBehaviour
     public TextMeshProUGUI MyName;
     public GameObject LeaderboardEntryPrefab;
 
-    private GameObject _loadinGameObject;
+    private GameObject _loadingGameObject;
     private CoroutineHandle _loadingCoroutine;
 
 
@@ -74,14 +74,14 @@ public class LeaderboardManager : MonoBehaviour
 
     private void DisplayLoadingScreen()
     {
-        _loadinGameObject = Instantiate(Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)),
+        _loadingGameObject = Instantiate(Resources.Load("Prefabs/LoadingPrefab", typeof(GameObject)),
             gameObject.transform) as GameObject;
 
-        if (_loadinGameObject != null)
+        if (_loadingGameObject != null)
         {
             // If the loading screen gives up, this callback stops the wait and removes the whole
             // leaderboard.
-            _loadinGameObject.GetComponent<LoadingScreenHandler>().SetupLoadingScreen(() =>
+            _loadingGameObject.GetComponent<LoadingScreenHandler>().SetupLoadingScreen(() =>
             {
                 Timing.KillCoroutines(_loadingCoroutine);
                 Destroy(gameObject);
@@ -178,9 +178,9 @@ public class LeaderboardManager : MonoBehaviour
             // This is set before displaying, so the next Start takes the cached branch.
             MultiplayerGameManager.GrabbedLeaderboardData = true;
             DisplayAllLeaderboardData();
-            if (_loadinGameObject != null)
+            if (_loadingGameObject != null)
             {
-                _loadinGameObject.GetComponent<LoadingScreenHandler>().DeactivateLoadingScreen();
+                _loadingGameObject.GetComponent<LoadingScreenHandler>().DeactivateLoadingScreen();
             }
         }
     }
@@ -189,16 +189,16 @@ public class LeaderboardManager : MonoBehaviour
     {
         // Entries are appended, never cleared. This runs once per Start, on a freshly instantiated
         // screen.
-        foreach (var logEventData in MultiplayerGameManager.MpLeaderboardData)
+        foreach (var leaderboardData in MultiplayerGameManager.MpLeaderboardData)
         {
             var go = Instantiate(LeaderboardEntryPrefab, MultiplayerContainerGameObject.transform);
-            go.GetComponent<LeaderboardEntry>().SetupEntry(logEventData, EntryType.Multiplayer);
+            go.GetComponent<LeaderboardEntry>().SetupEntry(leaderboardData, EntryType.Multiplayer);
         }
 
-        foreach (var logEventData in MultiplayerGameManager.SpLeaderboardData)
+        foreach (var leaderboardData in MultiplayerGameManager.SpLeaderboardData)
         {
             var go = Instantiate(LeaderboardEntryPrefab, SingleplayerContainerGameObject.transform);
-            go.GetComponent<LeaderboardEntry>().SetupEntry(logEventData, EntryType.Singleplayer);
+            go.GetComponent<LeaderboardEntry>().SetupEntry(leaderboardData, EntryType.Singleplayer);
         }
 
         // Singleplayer is the default tab. Its button is disabled to mark it as the active one.
