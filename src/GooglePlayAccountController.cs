@@ -135,23 +135,23 @@ public class GooglePlayAccountController : MonoBehaviour {
                 .SetRedirectUri("http://www.gamesparks.com/oauth2callback")
                 .SetDisplayName(displayName)
                 .SetSwitchIfPossible(true)
-                .Send((success) => {
+                .Send((response) => {
                     if (_loadingScreenGameObject != null) {
                         Destroy(_loadingScreenGameObject);
                     }
 
-                    if (!success.HasErrors) {
-                        bool? usernameAlreadySet = success.ScriptData.GetBoolean("pwset");
+                    if (!response.HasErrors) {
+                        bool? usernameAlreadySet = response.ScriptData.GetBoolean("pwset");
 
                         // pwset is nullable; only an explicit true marks the username as chosen by
                         // the player and copies the server name locally.
                         if (usernameAlreadySet != null && (bool)usernameAlreadySet) {
                             GSAuthentication.UserSelectedUsername = true;
-                            GSAuthentication.Username = success.DisplayName;
-                            PlayerPrefsManager.SetString(PlayerPrefsManager.PlayerPrefsKey.Username, success.DisplayName);
+                            GSAuthentication.Username = response.DisplayName;
+                            PlayerPrefsManager.SetString(PlayerPrefsManager.PlayerPrefsKey.Username, response.DisplayName);
                         }
 
-                        GSAuthentication.AccountId = success.UserId;
+                        GSAuthentication.AccountId = response.UserId;
                         GSAuthentication.GoogleSynced = true;
                         PlayerPrefsManager.SetInt(PlayerPrefsManager.PlayerPrefsKey.GoogleSynced, 1);
                         PlayerPrefsManager.SetInt(PlayerPrefsManager.PlayerPrefsKey.Cloudsave, 1);
@@ -162,7 +162,7 @@ public class GooglePlayAccountController : MonoBehaviour {
                         // Start reads GoogleSynced to pick the initial view.
                         ZPlayerPrefs.Save();
 
-                        GSAuthentication.GetLoginBonusInfo(success);
+                        GSAuthentication.GetLoginBonusInfo(response);
                         MultiplayerGameManager.Instance.GetChallengesFromGamesparks();
 
                         SyncWithGoogleButton.interactable = false;
@@ -170,7 +170,7 @@ public class GooglePlayAccountController : MonoBehaviour {
 
                         SetAsSynced();
 
-                        string jsonSave = success.ScriptData.GetString("playerData");
+                        string jsonSave = response.ScriptData.GetString("playerData");
 
                         // "nosave" means the server has no save for this account, so local
                         // progress is uploaded without asking.
