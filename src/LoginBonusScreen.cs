@@ -26,8 +26,8 @@ public class LoginBonusScreen : MonoBehaviour {
         if (PlayerPrefsManager.HasKey(PlayerPrefsManager.PlayerPrefsKey.NextLoginBonus)) {
             // The stored string must hold a DateTime.ToBinary value; a non-numeric string makes
             // Convert throw and stops the rest of Start.
-            long temp = Convert.ToInt64(PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.NextLoginBonus));
-            nextLoginDate = DateTime.FromBinary(temp).ToString("MM/dd/yy H:mm:ss");
+            long nextBonusBinary = Convert.ToInt64(PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.NextLoginBonus));
+            nextLoginDate = DateTime.FromBinary(nextBonusBinary).ToString("MM/dd/yy H:mm:ss");
         } else {
             nextLoginDate = ScriptLocalization.Tomorrow;
         }
