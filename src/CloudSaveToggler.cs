@@ -13,15 +13,15 @@ public class CloudSaveToggler : MonoBehaviour
     {
         _cloudToggle = GetComponent<Toggle>();
 
-        int cloudMediaAllowed = 0;
+        int cloudSaveAllowed = 0;
 
         if (PlayerPrefsManager.HasKey(PlayerPrefsManager.PlayerPrefsKey.Cloudsave))
         {
-            cloudMediaAllowed = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.Cloudsave);
+            cloudSaveAllowed = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.Cloudsave);
         }
 
 
-        if (cloudMediaAllowed == 1)
+        if (cloudSaveAllowed == 1)
         {
             _cloudToggle.isOn = true;
         }
