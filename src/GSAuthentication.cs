@@ -303,7 +303,7 @@ public class GSAuthentication : MonoBehaviour
         NotificationManager.SendCustom(not7Day);
     }
 
-    private static void ScheduleDailyLoginNotification(TimeSpan nextBonusDate)
+    private static void ScheduleDailyLoginNotification(TimeSpan timeSinceNextBonus)
     {
         if (PlayerPrefsManager.HasKey(PlayerPrefsManager.PlayerPrefsKey.Notifications) && PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.Notifications) == 0)
         {
@@ -313,7 +313,7 @@ public class GSAuthentication : MonoBehaviour
         // The span passed in is now minus the bonus time, which is negative while the bonus is
         // still in the future, so only its size is used as the delay. For example, a bonus due in
         // 2 hours gives -7200 s, and the reminder fires after 7200 s.
-        TimeSpan notificationTime = TimeSpan.FromSeconds(Math.Round(Math.Abs(nextBonusDate.TotalSeconds)));
+        TimeSpan notificationTime = TimeSpan.FromSeconds(Math.Round(Math.Abs(timeSinceNextBonus.TotalSeconds)));
 
         NotificationParams notDate = new NotificationParams
         {
