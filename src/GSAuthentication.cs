@@ -188,12 +188,12 @@ public class GSAuthentication : MonoBehaviour
         {
             // The stored value is the DateTime.ToBinary string written by GetLoginBonusInfo, so it
             // has to be read back with FromBinary and not as ticks or a Unix time.
-            long loginTime = Convert.ToInt64(PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.NextLoginBonus));
+            long nextBonusBinary = Convert.ToInt64(PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.NextLoginBonus));
 
-            DateTime fromDateBinary = DateTime.FromBinary(loginTime);
+            DateTime nextBonusDate = DateTime.FromBinary(nextBonusBinary);
             DateTime nowTime = DateTime.Now;
 
-            TimeSpan diffTime = nowTime.Subtract(fromDateBinary);
+            TimeSpan diffTime = nowTime.Subtract(nextBonusDate);
 
             // A non-negative difference means the stored next-bonus time has already passed, so a
             // fresh login is forced to get new bonus data from the server. A negative difference
