@@ -204,7 +204,7 @@ public class SelectUsernamePanel : MonoBehaviour
                     // Only in build scene 1 does success continue on to the multiplayer menu.
                     if(SceneManager.GetActiveScene().buildIndex == 1)
                     {
-                        ShouldStartMultiplayer();
+                        StartMultiplayerIfDataReady();
                     }
 
                 Destroy(gameObject);
@@ -224,7 +224,7 @@ public class SelectUsernamePanel : MonoBehaviour
         }
     }
 
-    private void ShouldStartMultiplayer()
+    private void StartMultiplayerIfDataReady()
     {
         // Waits until game data is ready; otherwise the player stays in the current scene.
         if(!GameManager.DataReadyForMultiplayer)
