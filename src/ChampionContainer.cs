@@ -35,14 +35,14 @@ public class ChampionContainer
 
         // Without a stored target, the target equals the bundled version and bundled data is
         // always used.
-        int localChamionsDataTargetCountryVersion = LocalChampVersion;
+        int localChampionsDataTargetCountryVersion = LocalChampVersion;
         if (PlayerPrefsManager.HasKey(PlayerPrefsManager.PlayerPrefsKey.TargetCountryVersion))
         {
-            localChamionsDataTargetCountryVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.TargetCountryVersion);
+            localChampionsDataTargetCountryVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.TargetCountryVersion);
         }
 
         // Bundled data wins when at least as new as the target, e.g. target 7000 against 7211.
-        if (LocalChampVersion >= localChamionsDataTargetCountryVersion)
+        if (LocalChampVersion >= localChampionsDataTargetCountryVersion)
         {
             LoadLocalAssets(selectedLanguage);
             GameManager.RunningGoodCountryData = true;
@@ -54,7 +54,7 @@ public class ChampionContainer
                 var externalTargetCountryVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.ExternalCountryVersion);
                 // Downloaded data is used only if its recorded version reaches the target;
                 // otherwise bundled data is used and flagged as not good.
-                if (externalTargetCountryVersion >= localChamionsDataTargetCountryVersion)
+                if (externalTargetCountryVersion >= localChampionsDataTargetCountryVersion)
                 {
                     LoadExternalAssets(selectedLanguage);
                     GameManager.RunningGoodCountryData = true;

@@ -117,10 +117,10 @@ public class CountryContainer
             //Fetch Historic Flags
             List<Flag> historicFlags = new List<Flag>();
 
-            JSONNode histoicFlagsNode = JsonNode["countries"][z]["historicFlags"];
-            for (int f = 0; f < histoicFlagsNode.Count; f++)
+            JSONNode historicFlagsNode = JsonNode["countries"][z]["historicFlags"];
+            for (int f = 0; f < historicFlagsNode.Count; f++)
             {
-                historicFlags.Add(new Flag(f, histoicFlagsNode[f]["name"], histoicFlagsNode[f]["image"]));
+                historicFlags.Add(new Flag(f, historicFlagsNode[f]["name"], historicFlagsNode[f]["image"]));
             }
 
             //Fetch provincial Flags
