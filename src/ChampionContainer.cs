@@ -51,10 +51,10 @@ public class ChampionContainer
         {
             if (PlayerPrefsManager.HasKey(PlayerPrefsManager.PlayerPrefsKey.ExternalCountryVersion))
             {
-                var externalTargetCountryVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.ExternalCountryVersion);
+                var externalCountryVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.ExternalCountryVersion);
                 // Downloaded data is used only if its recorded version reaches the target;
                 // otherwise bundled data is used and flagged as not good.
-                if (externalTargetCountryVersion >= localChampionsDataTargetCountryVersion)
+                if (externalCountryVersion >= localChampionsDataTargetCountryVersion)
                 {
                     LoadExternalAssets(selectedLanguage);
                     GameManager.RunningGoodCountryData = true;

@@ -46,8 +46,8 @@ public class CountryContainer
         {
             if (PlayerPrefsManager.HasKey(PlayerPrefsManager.PlayerPrefsKey.ExternalCountryVersion))
             {
-                var externalTargetCountryVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.ExternalCountryVersion);
-                if (externalTargetCountryVersion >= localCountryDataTargetCountryVersion)
+                var externalCountryVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.ExternalCountryVersion);
+                if (externalCountryVersion >= localCountryDataTargetCountryVersion)
                 {
                     LoadExternalAssets(selectedLanguage);
                     GameManager.RunningGoodCountryData = true;
