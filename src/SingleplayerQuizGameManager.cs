@@ -221,7 +221,7 @@ public class SingleplayerQuizGameManager : MonoBehaviour
         {
             if (Advertisement.IsReady())
             {
-                // The Start button stays locked while the forced ad plays. AfterSuccesfulAd or
+                // The Start button stays locked while the forced ad plays. AfterSuccessfulAd or
                 // AfterFailedAd unlocks it again.
                 StartButton.interactable = false;
                 AnalyticsHelper.UserRequestedSingleplayerForcedAd();
@@ -294,7 +294,7 @@ public class SingleplayerQuizGameManager : MonoBehaviour
         if (result == ShowResult.Finished)
         {
             ResetAdCounter();
-            AfterSuccesfulAd();
+            AfterSuccessfulAd();
         }
         else if (result == ShowResult.Skipped)
         {
@@ -319,7 +319,7 @@ public class SingleplayerQuizGameManager : MonoBehaviour
     /// The counter reset here repeats ResetAdCounter, which AdCallback has already called, so the
     /// rewards do not depend on that call.
     /// </summary>
-    void AfterSuccesfulAd()
+    void AfterSuccessfulAd()
     {
         GameManager.RoundsWithoutAd = 1;
         _questionsSinceLastAd = 0;

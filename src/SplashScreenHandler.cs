@@ -7,7 +7,7 @@ public class SplashScreenHandler : MonoBehaviour
     public GameObject LoadingGameObject;
     public GameObject GdprGameObject;
     public static SplashScreenHandler Instance;
-    private bool _gdprGatePased;
+    private bool _gdprGatePassed;
 
     private void Start()
     {
@@ -27,8 +27,8 @@ public class SplashScreenHandler : MonoBehaviour
     public void LoadGameScene()
     {
         LanguageSelectGameObject.SetActive(false);
-        _gdprGatePased = GdprPrefsManager.IsGdprGatePassed();
-        if (!_gdprGatePased)
+        _gdprGatePassed = GdprPrefsManager.IsGdprGatePassed();
+        if (!_gdprGatePassed)
         {
             OpenGdprGate();
         }
