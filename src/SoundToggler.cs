@@ -16,16 +16,16 @@ public class SoundToggler : MonoBehaviour
 
         //First read settings and update our checkbox.
 
-       int mutedSound = 1;
+       int soundSetting = 1;
 
         if (PlayerPrefsManager.HasKey(PlayerPrefsManager.PlayerPrefsKey.Sound))
         {
-            mutedSound = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.Sound);
+            soundSetting = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.Sound);
         }
 
         
         // The toggle is on when the sound is muted.
-        if (mutedSound == 0)
+        if (soundSetting == 0)
         {
             _muteToggle.isOn = true;
         }
