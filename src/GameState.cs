@@ -93,7 +93,7 @@ public class GameState
 
             // Runs before the version bump so the shadow already covers the new highscore when the
             // state is saved and uploaded.
-            UpdateScoreStreak(score);
+            UpdateHighscoreShadow(score);
 
             IncreaseCloudSaveVersion();
 
@@ -114,7 +114,7 @@ public class GameState
 
         // A non-record score can still raise the shadow, so _hlsn can end up above _highscore,
         // which the clamp tolerates.
-        UpdateScoreStreak(score);
+        UpdateHighscoreShadow(score);
 
         return false;
     }
@@ -124,11 +124,11 @@ public class GameState
         return _highscore;
     }
 
-    private void UpdateScoreStreak(int streak)
+    private void UpdateHighscoreShadow(int score)
     {
-        if (streak > _hlsn)
+        if (score > _hlsn)
         {
-            _hlsn = streak;
+            _hlsn = score;
         }
     }
 
