@@ -31,7 +31,7 @@ public class ChampionContainer
         // the list stays empty.
         Champions = new List<Champion>();
 
-        string selectedLanguage = PlayerPrefsManager.GetString((PlayerPrefsManager.PlayerPrefsKey.Language));
+        string selectedLanguage = PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language);
 
         // Without a stored target, the target equals the bundled version and bundled data is
         // always used.

@@ -27,7 +27,7 @@ public class CountryContainer
         // Replaced on each load; stays empty when no file exists for the language.
         Countries = new List<Country>();
 
-        string selectedLanguage = PlayerPrefsManager.GetString((PlayerPrefsManager.PlayerPrefsKey.Language));
+        string selectedLanguage = PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language);
 
         int localCountryDataTargetCountryVersion = LocalCountryVersion;
         if (PlayerPrefsManager.HasKey(PlayerPrefsManager.PlayerPrefsKey.TargetCountryVersion))

@@ -36,30 +36,30 @@ public class SceneManagement : MonoBehaviour {
     /// </summary>
     public static void LoadMainMenu() {
         GameManager.CurrentGameLocation = GameManager.CurrentLocation.MainMenu;
-        SceneManager.LoadScene(((int)GameScenes.MainMenu));
+        SceneManager.LoadScene((int)GameScenes.MainMenu);
     }
 
     public static void StartGame() {
         // Singleplayer and quiz-round loads leave the stored location unchanged.
-        SceneManager.LoadScene(((int)GameScenes.SingleplayerGame));
+        SceneManager.LoadScene((int)GameScenes.SingleplayerGame);
     }
 
     public static void LoadMultiplayerMenu() {
         GameManager.CurrentGameLocation = GameManager.CurrentLocation.MultiplayerMainMenu;
-        SceneManager.LoadScene(((int)GameScenes.MultiplayerMenu));
+        SceneManager.LoadScene((int)GameScenes.MultiplayerMenu);
     }
 
     public static void LoadMultiplayerMatchOverview() {
         GameManager.CurrentGameLocation = GameManager.CurrentLocation.MultiplayerOverview;
-        SceneManager.LoadScene(((int)GameScenes.MultiplayerOverview));
+        SceneManager.LoadScene((int)GameScenes.MultiplayerOverview);
     }
 
     public static void LoadMultiplayerQuizRound() {
-        SceneManager.LoadScene(((int)GameScenes.MultiplayerGame));
+        SceneManager.LoadScene((int)GameScenes.MultiplayerGame);
     }
 
     public static void LoadOptionsMenu() {
         GameManager.CurrentGameLocation = GameManager.CurrentLocation.OptionsMenu;
-        SceneManager.LoadScene(((int)GameScenes.OptionsMenu));
+        SceneManager.LoadScene((int)GameScenes.OptionsMenu);
     }
 }

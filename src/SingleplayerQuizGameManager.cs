@@ -871,7 +871,7 @@ public class SingleplayerQuizGameManager : MonoBehaviour
         int levelupCost = GameManager.CurrentGameState.GetLevelupCost();
 
         float startFillAmount = 1 - ((float)(_initialLevelupCost - _startXp) / _initialLevelupCost);
-        float targetFillAmount = 1 - (((float)(levelupCost - _endXp)) / levelupCost);
+        float targetFillAmount = 1 - ((float)(levelupCost - _endXp) / levelupCost);
 
         XpBarImage.fillAmount = startFillAmount;
         XpBarText.text = _endXp + " / " + levelupCost + " XP (+" + _xpAwarded + ")";
