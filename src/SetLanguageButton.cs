@@ -6,6 +6,6 @@ public class SetLanguageButton : MonoBehaviour {
 	{
 		// Only saves the language; unlike the other picker buttons it neither disables itself nor
 		// loads the game scene.
-		PlayerPrefsManager.SetString(PlayerPrefsManager.PlayerPrefsKey.Language, "en_US");
+		PlayerPrefsManager.SetString(PlayerPrefsManager.PlayerPrefsKey.Language, PlayerPrefsManager.ENGLISH_KEY);
 	}
 }
