@@ -207,7 +207,7 @@ public class MultiplayerQuizGameManager : MonoBehaviour
     }
     
     // Quiz, if user chose to watch an Video Ad instead of forceclosing
-    void AfterSuccesfulAd()
+    void AfterSuccessfulAd()
     {
         switch (_adType)
         {
@@ -899,7 +899,7 @@ public class MultiplayerQuizGameManager : MonoBehaviour
 
     /// <summary>
     /// Pausing the fill tween keeps the timeout from firing while the ad is open; the colour tween
-    /// pauses with it. _pausedForAd freezes the text countdown. All are undone in AfterSuccesfulAd
+    /// pauses with it. _pausedForAd freezes the text countdown. All are undone in AfterSuccessfulAd
     /// and AfterFailedAd.
     /// </summary>
     void RequestHint()
@@ -967,7 +967,7 @@ public class MultiplayerQuizGameManager : MonoBehaviour
 
         if (result == ShowResult.Finished)
         {
-            AfterSuccesfulAd();
+            AfterSuccessfulAd();
         }
         else if (result == ShowResult.Skipped)
         {
