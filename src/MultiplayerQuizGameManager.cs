@@ -986,28 +986,28 @@ public class MultiplayerQuizGameManager : MonoBehaviour
     /// </summary>
     void RemoveTwoWrongAnswers()
     {
-        int index1 = -1;
-        int index2 = -1;
-        while(index1 == -1)
+        int firstIncorrectChoice = -1;
+        int secondIncorrectChoice = -1;
+        while(firstIncorrectChoice == -1)
         {
             int rand = GameManager.RandomGenerator.Next(4);
             if(rand != _correctChoice)
             {
-                index1 = rand;
+                firstIncorrectChoice = rand;
             }
         }
-        while(index2 == -1)
+        while(secondIncorrectChoice == -1)
         {
             int rand = GameManager.RandomGenerator.Next(4);
-            if(rand != _correctChoice && rand != index1)
+            if(rand != _correctChoice && rand != firstIncorrectChoice)
             {
-                index2 = rand;
+                secondIncorrectChoice = rand;
             }
         }
-        ChoiceButtons[index1].gameObject.SetActive(false);
-        ChoiceButtons[index2].gameObject.SetActive(false);
-        ChoiceButtons[index1].interactable = false;
-        ChoiceButtons[index2].interactable = false;
+        ChoiceButtons[firstIncorrectChoice].gameObject.SetActive(false);
+        ChoiceButtons[secondIncorrectChoice].gameObject.SetActive(false);
+        ChoiceButtons[firstIncorrectChoice].interactable = false;
+        ChoiceButtons[secondIncorrectChoice].interactable = false;
 
     }
 
