@@ -58,13 +58,13 @@ public class QuizdataDownloaderService : MonoBehaviour {
         var path = Application.persistentDataPath + "/countrydata/";
         var selectedLanguage = PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language);
 
-        WWW championsUrl = new WWW(ChampionsUrl + "countrydata_" + selectedLanguage + ".json");
-        yield return Timing.WaitUntilDone(championsUrl);
+        WWW championsRequest = new WWW(ChampionsUrl + "countrydata_" + selectedLanguage + ".json");
+        yield return Timing.WaitUntilDone(championsRequest);
 
         // On success the file is saved before the external version is set to the target version,
         // so the recorded version only advances after a write.
-        if (championsUrl.error == null) {
-            var responseChampionJson = championsUrl.text;
+        if (championsRequest.error == null) {
+            var responseChampionJson = championsRequest.text;
             System.IO.Directory.CreateDirectory(path);
             System.IO.File.WriteAllText(path + "countrydata_" + selectedLanguage + ".json", responseChampionJson);
             var targetVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.TargetCountryVersion);
@@ -92,11 +92,11 @@ public class QuizdataDownloaderService : MonoBehaviour {
         var path = Application.persistentDataPath + "/itemdata/";
         var selectedLanguage = PlayerPrefsManager.GetString(PlayerPrefsManager.PlayerPrefsKey.Language);
 
-        WWW itemsUrl = new WWW(ItemsUrl + "itemdata_" + selectedLanguage + ".json");
-        yield return Timing.WaitUntilDone(itemsUrl);
+        WWW itemsRequest = new WWW(ItemsUrl + "itemdata_" + selectedLanguage + ".json");
+        yield return Timing.WaitUntilDone(itemsRequest);
 
-        if (itemsUrl.error == null) {
-            var responseItemJson = itemsUrl.text;
+        if (itemsRequest.error == null) {
+            var responseItemJson = itemsRequest.text;
             System.IO.Directory.CreateDirectory(path);
             System.IO.File.WriteAllText(path + "itemdata_" + selectedLanguage + ".json", responseItemJson);
             var targetVersion = PlayerPrefsManager.GetInt(PlayerPrefsManager.PlayerPrefsKey.TargetItemsVersion);
